@@ -1,0 +1,176 @@
+using System;
+
+namespace CANopen
+{
+  public class CalibrationRange
+  {
+    private CANObjectEditor ODLib;
+    private int MeterLow;
+    private int MeterHigh;
+    private double calibrationAnalogLow;
+    private double calibrationMeterLow;
+    private double calibrationAnalogHigh;
+    private double calibrationMeterHigh;
+    private double analogRangeLow;
+    private double analogRangeHigh;
+    private double unit;
+
+    public CalibrationRange(CANObjectEditor Objectliblary)
+    {
+      this.ODLib = Objectliblary;
+      this.CalibrationAnalog_Low = 500.0;
+      this.CalibrationAnalog_High = 4500.0;
+      this.CalibrationMeter_Low = 0.0;
+      this.CalibrationMeter_High = 0.0;
+      this.AnalogRange_Low = 500.0;
+      this.AnalogRange_High = 4500.0;
+    }
+
+    public CalibrationRange()
+    {
+      this.ODLib = (CANObjectEditor) null;
+      this.CalibrationAnalog_Low = 500.0;
+      this.CalibrationAnalog_High = 4500.0;
+      this.CalibrationMeter_Low = 0.0;
+      this.CalibrationMeter_High = 0.0;
+      this.AnalogRange_Low = 500.0;
+      this.AnalogRange_High = 4500.0;
+    }
+
+    public void Dispose() => this.ODLib = (CANObjectEditor) null;
+
+    /// <summary>類比電流輸入低點，預設500</summary>
+    public double CalibrationAnalog_Low
+    {
+      get => this.calibrationAnalogLow;
+      set => this.calibrationAnalogLow = value;
+    }
+
+    /// <summary>量測低點，預設為0</summary>
+    public double CalibrationMeter_Low
+    {
+      get => this.calibrationMeterLow;
+      set => this.calibrationMeterLow = value;
+    }
+
+    /// <summary>類比電流輸入高點預設4500</summary>
+    public double CalibrationAnalog_High
+    {
+      get => this.calibrationAnalogHigh;
+      set => this.calibrationAnalogHigh = value;
+    }
+
+    /// <summary>量測高點</summary>
+    public double CalibrationMeter_High
+    {
+      get => this.calibrationMeterHigh;
+      set => this.calibrationMeterHigh = value;
+    }
+
+    /// <summary>ＡD輸入範圍下限</summary>
+    public double AnalogRange_Low
+    {
+      get => this.analogRangeLow;
+      set => this.analogRangeLow = value;
+    }
+
+    /// <summary>ＡD輸入範圍上限</summary>
+    public double AnalogRange_High
+    {
+      get => this.analogRangeHigh;
+      set => this.analogRangeHigh = value;
+    }
+
+    /// <summary>單位大小</summary>
+    public double Unit
+    {
+      get => this.unit;
+      set => this.unit = value;
+    }
+
+    /// <summary>取 ＡD輸入範圍上限 計算之結果</summary>
+    public int GetMeterHigh() => this.MeterHigh;
+
+    /// <summary>取 ＡD輸入範圍下限 計算之結果</summary>
+    public int GetMeterLow() => this.MeterLow;
+
+    /// <summary>做電流校正</summary>
+    public void Calibration()
+    {
+      double num1 = (this.CalibrationMeter_High - this.CalibrationMeter_Low) / (this.CalibrationAnalog_High - this.CalibrationAnalog_Low);
+      double num2 = this.CalibrationMeter_Low - this.CalibrationAnalog_Low * num1;
+      this.MeterLow = (int) Math.Round((this.AnalogRange_Low * num1 + num2) * this.Unit);
+      this.MeterHigh = (int) Math.Round((this.AnalogRange_High * num1 + num2) * this.Unit);
+    }
+
+    /// <summary>
+    /// 做電流校正並將計算結果寫入ObjectDictionary對應的index，需初始化時有給予ObjectDictionary Library
+    /// </summary>
+    /// <param name="NodeID">CANopen Node ID</param>
+    /// <param name="Index_High">Index High Byte</param>
+    /// <param name="Index_Low">Index Low Byte</param>
+    /// <param name="SubIndex_MeterHigh">Sub Index</param>
+    /// <param name="SubIndex_MeterLow">Sub Index</param>
+    public void Calibration(
+      byte NodeID,
+      byte Index_High,
+      byte Index_Low,
+      byte SubIndex_MeterHigh,
+      byte SubIndex_MeterLow)
+    {
+      this.Calibration();
+      if (this.ODLib == null)
+        return;
+      ObjectDataBlock Block = new ObjectDataBlock();
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) this.MeterLow);
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) this.MeterHigh);
+      this.ODLib.OD_Write(Block, true);
+      Block.Clear();
+    }
+
+    /// <summary>
+    /// 單位為0.01微米
+    /// </summary>
+    public void Reset(
+      byte NodeID,
+      byte Index_High,
+      byte Index_Low,
+      byte SubIndex_MeterHigh,
+      byte SubIndex_MeterLow,
+      int Reset_MeterHigh,
+      int Reset_MeterLow)
+    {
+      if (this.ODLib == null)
+        return;
+      ObjectDataBlock Block = new ObjectDataBlock();
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) Reset_MeterLow);
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) Reset_MeterHigh);
+      this.ODLib.OD_Write(Block, true);
+      Block.Clear();
+    }
+
+    /// <summary>
+    /// 單位為0.01微米
+    /// </summary>
+    public void AnalogRange(
+      byte NodeID,
+      byte Index_High,
+      byte Index_Low,
+      byte SubIndex_AnalogHigh,
+      byte SubIndex_AnalogLow,
+      double Unit)
+    {
+      if (Unit == 0.0)
+        Unit = 1.0;
+      int num1 = (int) (this.AnalogRange_Low * Unit);
+      int num2 = (int) (this.AnalogRange_High * Unit);
+      if (this.ODLib == null)
+        return;
+      ObjectDataBlock Block = new ObjectDataBlock();
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogLow, ObjectDataType.INT, (object) num1);
+      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogHigh, ObjectDataType.INT, (object) num2);
+      this.ODLib.OD_Write(Block, true);
+      Block.Clear();
+    }
+  }
+}

@@ -1,0 +1,4 @@
+namespace WinDasControl.DasControler
+{
+    public delegate void DasDataDelegate(DasData data);
+}

@@ -1,0 +1,11 @@
+namespace WinDasControl.PrivatorControler
+{
+    public enum NMTCommands:int
+    {
+        NMTStart = 0,
+        NMTStop,
+        NMTPreOperational,
+        NMTResetNode,
+        NMTResetCommunication
+    }
+}

@@ -1,0 +1,4 @@
+namespace WinDasControl.PrivatorControler
+{
+    public delegate void PrivatorDataDelegate(PrivatorData data);
+}

@@ -1,0 +1,9 @@
+namespace WinDasControl.PrivatorControler
+{
+    public delegate void ODEventHandler(object sender, ODEventArgs e);
+    public delegate void ExcetionEventHandler(object sender, ExcetionEventArgs e);
+    public delegate void PDOEventHandler(object sender, PDOEventArgs e);
+
+
+    public delegate void ProgressEventHandelr(object sender, ProgressEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace WinDasControl
+{
+    public delegate void MethodDelegate();
+}
