@@ -14,7 +14,7 @@ namespace WinDasControl
         /// <returns>鞭宿。</returns>
         public static double Maximum(Double[] maxArray)
         {
-            Double max = 0;
+            Double max = maxArray[0];
             for (Int32 i = 0; i < maxArray.Length; i++)
             {
                 if (max < maxArray[i])
@@ -31,7 +31,7 @@ namespace WinDasControl
         /// <returns>鞭宿。</returns>
         public static double Minimum(Double[] minArray)
         {
-            Double min = 0;
+            Double min = minArray[0];
             for (Int32 i = 0; i < minArray.Length; i++)
             {
                 if (min > minArray[i])

@@ -37,6 +37,10 @@ namespace WinDasControl.DasControler
 
         }
         /// <summary>
+        /// 空的CAN ID
+        /// </summary>
+        public static CANID Empty { get { return new CANID(0, 0); } }
+        /// <summary>
         /// 封包低位
         /// </summary>
         public byte Low

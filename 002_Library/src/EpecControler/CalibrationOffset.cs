@@ -2,7 +2,8 @@ namespace WinDasControl.EpecControler
 {
     using System;
     using EpecCANopen.EpecCANUploader;
-    using EpecCANopen.EpecCANUploader.CommanderUnion;
+    using WinDasControl.DasControler;
+    using WinDasControl.PrivatorControler;
 
     public sealed class CalibrationOffset : IDisposable
     {
@@ -140,13 +141,13 @@ namespace WinDasControl.EpecControler
         {
             Calibration();
 
-            EpecDataBlock param = new EpecDataBlock();
+            PrivatorDataBlock param = new PrivatorDataBlock();
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterLow,
-                    (byte)CopNetDataType.bit32, MeterLow);
+                    (byte)PrivatorObjectCommand.ObjectWrite_32Bit, MeterLow);
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterHigh,
-               (byte)CopNetDataType.bit32, MeterHigh);
+               (byte)PrivatorObjectCommand.ObjectWrite_32Bit, MeterHigh);
 
             ODLib.OD_Write(param, true);
 
@@ -166,13 +167,13 @@ namespace WinDasControl.EpecControler
             byte SubIndex_MeterHigh, byte SubIndex_MeterLow,
             int Reset_MeterHigh, int Reset_MeterLow)
         {
-            EpecDataBlock param = new EpecDataBlock();
+            PrivatorDataBlock param = new PrivatorDataBlock();
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterLow,
-                (byte)CopNetDataType.bit32, Reset_MeterLow);
+                (byte)PrivatorObjectCommand.ObjectWrite_32Bit, Reset_MeterLow);
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterHigh,
-                (byte)CopNetDataType.bit32, Reset_MeterHigh);
+                (byte)PrivatorObjectCommand.ObjectWrite_32Bit, Reset_MeterHigh);
 
             ODLib.OD_Write(param, true);
 
@@ -196,13 +197,13 @@ namespace WinDasControl.EpecControler
             int pAnalog_Low = (int)(this.sensorAnalog_Low * Unit);
             int pAnalog_High = (int)(this.sensorAnalog_High * Unit);
 
-            EpecDataBlock param = new EpecDataBlock();
+            PrivatorDataBlock param = new PrivatorDataBlock();
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_AnalogLow,
-                (byte)CopNetDataType.bit32, pAnalog_Low);
+                (byte)PrivatorObjectCommand.ObjectWrite_32Bit, pAnalog_Low);
 
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_AnalogHigh,
-                (byte)CopNetDataType.bit32, pAnalog_High);
+                (byte)PrivatorObjectCommand.ObjectWrite_32Bit, pAnalog_High);
 
             ODLib.OD_Write(param, true);
 

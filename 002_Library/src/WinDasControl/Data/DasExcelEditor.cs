@@ -251,8 +251,8 @@ namespace WinDasControl.Data
                 {
                     for (int c = 0; c < intMaxColumn; c++)
                     {
-                        String aWord = IntToAlphabet(c + 1);
-                        String aRawNumber = System.Convert.ToString(r + 1);
+                        String aWord = IntToAlphabet(c + startColumn);
+                        String aRawNumber = System.Convert.ToString(r + startRow);
 
                         range = objSheet.get_Range(aWord + aRawNumber, Type.Missing);
 
@@ -642,7 +642,7 @@ namespace WinDasControl.Data
             Int32 intEndRow = Int32.Parse(strRow);
             Int32 intEndColumn = AlphabetToInt(strColumn);
 
-            return GetValue(intStartRow, intStartColumn, intEndRow, intEndColumn);
+            return GetValue(intStartRow - 1, intStartColumn - 1, intEndRow - 1, intEndColumn - 1);
         }
 
         /// <summary>

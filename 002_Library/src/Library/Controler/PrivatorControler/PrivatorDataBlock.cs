@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using WinDasControl.DasControler;
 
 namespace WinDasControl.PrivatorControler
 {
