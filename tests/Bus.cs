@@ -12,7 +12,17 @@ sealed class Bus : IDisposable
     readonly List<MessageEventArgs> transmitted = new List<MessageEventArgs>();
     readonly List<MessageEventArgs> received = new List<MessageEventArgs>();
 
-    public Bus(string mode, CommunicationType type = CommunicationType.CANopen) : this(GatewayLink.Start(mode), type) { }
+    /// <summary>In canopen mode it returns once the stand-in is up: a node's heartbeat has come.</summary>
+    public Bus(string mode, CommunicationType type = CommunicationType.CANopen) : this(GatewayLink.Start(mode), type)
+    {
+        if (type != CommunicationType.CANopen)
+            return;
+        Port.ReceiveMessage_Start();
+        WaitFor(e => e.ReceiveID >= 0x700, 10000);
+        Port.ReceiveMessage_Stop();
+        System.Threading.Thread.Sleep(20);
+        Clear();
+    }
 
     public Bus(GatewayLink link, CommunicationType type = CommunicationType.CANopen)
     {
