@@ -22,16 +22,20 @@ public class CalibrationTests
             range.AnalogRange_Low = 400;
             range.AnalogRange_High = 4600;
             range.Unit = 10;
-            range.Calibration(5, 0x21, 0x00, 2, 1);
+            Assert.True(range.Calibration(5, 0x21, 0x00, 2, 1));
             Assert.Equal(-25, range.GetMeterLow());
             Assert.Equal(1025, range.GetMeterHigh());
             AssertWritten(bus, "2B-00-21-01-E7-FF-FF-FF", "2B-00-21-02-01-04-00-00");
 
-            range.Reset(5, 0x21, 0x00, 2, 1, 7, -7);
+            Assert.True(range.Reset(5, 0x21, 0x00, 2, 1, 7, -7));
             AssertWritten(bus, "2B-00-21-01-F9-FF-FF-FF", "2B-00-21-02-07-00-00-00");
 
-            range.AnalogRange(5, 0x21, 0x00, 2, 1, 0);
+            Assert.True(range.AnalogRange(5, 0x21, 0x00, 2, 1, 0));
             AssertWritten(bus, "2B-00-21-01-90-01-00-00", "2B-00-21-02-F8-11-00-00");
+
+            // the node refuses a write to its device type 0x1000: the calibration says so
+            Assert.False(range.Calibration(5, 0x10, 0x00, 2, 1));
+            Assert.Equal(new[] { "585:80-00-10-01-02-00-01-06" }, bus.Received().Select(Bus.Hex));
         }
     }
 
@@ -44,7 +48,7 @@ public class CalibrationTests
             offset.CalibrationAnalog = 2600;
             offset.MeterRange_High = 100;
             offset.Unit = 10;
-            offset.Calibration(5, 0x21, 0x00, 2, 1);
+            Assert.True(offset.Calibration(5, 0x21, 0x00, 2, 1));
             Assert.Equal(-525, offset.GetMeterLow());
             Assert.Equal(475, offset.GetMeterHigh());
             AssertWritten(bus, "2B-00-21-01-F3-FD-FF-FF", "2B-00-21-02-DB-01-00-00");
@@ -61,7 +65,7 @@ public class CalibrationTests
             sensor.Multiply = 10;
             sensor.Type = SensorCalibration.CalibrationType.Zero;
             sensor.SensorSignal = 2600;
-            sensor.ParameterSave(5, 0x2100, 1, 2, ObjectDataType.DINT);
+            Assert.True(sensor.ParameterSave(5, 0x2100, 1, 2, ObjectDataType.DINT));
             Assert.Equal(new[] { -525, 475 }, new[] { sensor.MeterLow, sensor.MeterHigh });
             AssertWritten(bus, "23-00-21-01-F3-FD-FF-FF", "23-00-21-02-DB-01-00-00");
 
@@ -89,7 +93,7 @@ public class CalibrationTests
             offset.SensorValue_High = 100;
             offset.Sensor_Value = 60;
             offset.Unit = 10;
-            offset.Calibration(0x21, 0x00, 2, 1);
+            Assert.True(offset.Calibration(0x21, 0x00, 2, 1));
             Assert.Equal(new[] { -100, 900 }, new[] { offset.GetMeterLow(), offset.GetMeterHigh() });
             AssertWritten(bus, "23-00-21-01-9C-FF-FF-FF", "23-00-21-02-84-03-00-00");
 
@@ -100,7 +104,7 @@ public class CalibrationTests
             p2p.AnalogRange_Low = 500;
             p2p.AnalogRange_High = 4500;
             p2p.Unit = 10;
-            p2p.Calibration(0x21, 0x00, 2, 1);
+            Assert.True(p2p.Calibration(0x21, 0x00, 2, 1));
             Assert.Equal(new[] { -250, 1750 }, new[] { p2p.GetMeterLow(), p2p.GetMeterHigh() });
             AssertWritten(bus, "23-00-21-01-06-FF-FF-FF", "23-00-21-02-D6-06-00-00");
         }

@@ -40,6 +40,20 @@ public class GatewayPortTests
     }
 
     [Fact]
+    public void PortThatFailedToOpenCanBeOpenedAgain()
+    {
+        using (GatewayLink link = GatewayLink.Start("custom"))
+        using (CANopenPort port = new CANopenPort(CommunicationType.Custom))
+        {
+            Assert.ThrowsAny<Exception>(() => port.PortOpen(link.PortName + "-missing"));
+            Assert.False(port.PortIsOpen);
+            port.PortOpen(link.PortName);
+            Assert.True(port.PortIsOpen);
+            Assert.Equal(link.PortName, port.PortName);
+        }
+    }
+
+    [Fact]
     public void CustomFrameComesBackOnTheIdLess0x80()
     {
         using (Bus bus = new Bus("custom", CommunicationType.Custom))
@@ -97,6 +111,10 @@ public class GatewayPortTests
 
             bus.Port.ScanNode_Stop(0x706);
             Assert.Equal(new uint[] { 0x705 }, bus.Port.Status.Select(n => n.COB_ID));
+            uint beforeStop = running.ReceiveCount;
+            DoEvents(1200);
+            Assert.True(running.ReceiveCount > beforeStop, beforeStop + " then " + running.ReceiveCount);
+            Assert.False(running.isError);
             bus.Port.ScanNode_AllStop();
             Assert.Null(bus.Port.Status);
         }

@@ -36,6 +36,29 @@ public class ObjectDataTests
         Assert.False(found[0].Equals(found[1]));
     }
 
+    [Fact]
+    public void EmptyBlocksJaggedValuesAndShortBuffers()
+    {
+        ObjectDataBlock block = new ObjectDataBlock();
+        block.Clear();
+        Assert.Equal(0, block.Length);
+        Assert.Empty(block.ObjectDataArray);
+        Assert.True(block.Find(0x2000, 1).isEmpty);
+
+        // byte[][] values, one entry each, only as far as the end subindex; short buffers are filled up to 4 bytes
+        block.Add(5, 0x20, 0x00, 1, 2, ObjectDataType.INT, new byte[][] { new byte[] { 1, 2 }, new byte[] { 3, 4 }, new byte[] { 5, 6 } });
+        block.Add(5, (ushort)0x2001, (ushort)0, ObjectDataType.USINT, (object)new byte[] { 7 });
+        Assert.Equal(new[] { "2B-00-20-01-01-02-00-00", "2B-00-20-02-03-04-00-00", "2F-01-20-00-07-00-00-00" },
+            block.Union.Select(b => BitConverter.ToString(b)));
+        Assert.Equal(0x0201, block.ObjectDataArray[0].GetDataToInt32());
+
+        ObjectData real = new ObjectData(5, (ushort)0x2000, (ushort)1, ObjectDataType.REAL, 1.5f);
+        Assert.Equal(1.5, real.GetDataToDouble());
+        ObjectData empty = ObjectData.Empty;
+        empty.Data = new byte[] { 1, 2, 3, 4, 5, 6 };
+        Assert.Equal(new byte[] { 1, 2, 3, 4 }, empty.Data);
+    }
+
     [Theory]
     [InlineData(0, HeartState.Init)]
     [InlineData(4, HeartState.Stoppend)]

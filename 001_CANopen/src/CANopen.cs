@@ -376,7 +376,12 @@ namespace CANopen {
                         break;
                 }
 
-                if (!serialPort.IsOpen) serialPort.Open();
+                try {
+                    if (!serialPort.IsOpen) serialPort.Open();
+                } catch {
+                    PortClose();
+                    throw;
+                }
             }
         }
         /// <summary>
@@ -384,7 +389,7 @@ namespace CANopen {
         /// </summary>
         public void PortClose() {
             try {
-                if (serialPort != null && serialPort.IsOpen) {
+                if (serialPort != null) {
                     serialPort.DataReceived -= new SerialDataReceivedEventHandler(serialPort_DataReceived);
                     System.Windows.Forms.Application.DoEvents();
                     serialPort.Close();
@@ -647,7 +652,7 @@ namespace CANopen {
         }
         public void ScanNode_Stop(UInt32 COB_ID) {
 
-            ReceiveEnable = false;
+            if (scanNodes == null || !scanNodes.Exists(x => x.COB_ID != COB_ID)) ReceiveEnable = false;
             if (scanNodes != null && scanNodes.Exists(x => x.COB_ID == COB_ID)) {
                 scanNodes.Remove(scanNodes.Find(x => x.COB_ID == COB_ID));
                 if (scanNodes.Count == 0) {

@@ -134,6 +134,7 @@ namespace CANopen
       {
         if (WaitAck)
           this.port.MessageReceive -= onReceive;
+        acked.Close();
       }
     }
   }

@@ -24,6 +24,7 @@ namespace CANopen
       this.CalibrationMeter_High = 0.0;
       this.AnalogRange_Low = 500.0;
       this.AnalogRange_High = 4500.0;
+      this.Unit = 1.0;
     }
 
     public CalibrationRange()
@@ -35,6 +36,7 @@ namespace CANopen
       this.CalibrationMeter_High = 0.0;
       this.AnalogRange_Low = 500.0;
       this.AnalogRange_High = 4500.0;
+      this.Unit = 1.0;
     }
 
     public void Dispose() => this.ODLib = (CANObjectEditor) null;
@@ -111,7 +113,7 @@ namespace CANopen
     /// <param name="Index_Low">Index Low Byte</param>
     /// <param name="SubIndex_MeterHigh">Sub Index</param>
     /// <param name="SubIndex_MeterLow">Sub Index</param>
-    public void Calibration(
+    public bool Calibration(
       byte NodeID,
       byte Index_High,
       byte Index_Low,
@@ -120,18 +122,19 @@ namespace CANopen
     {
       this.Calibration();
       if (this.ODLib == null)
-        return;
+        return false;
       ObjectDataBlock Block = new ObjectDataBlock();
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) this.MeterLow);
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) this.MeterHigh);
-      this.ODLib.OD_Write(Block, true);
+      bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
+      return written;
     }
 
     /// <summary>
     /// 單位為0.01微米
     /// </summary>
-    public void Reset(
+    public bool Reset(
       byte NodeID,
       byte Index_High,
       byte Index_Low,
@@ -141,18 +144,19 @@ namespace CANopen
       int Reset_MeterLow)
     {
       if (this.ODLib == null)
-        return;
+        return false;
       ObjectDataBlock Block = new ObjectDataBlock();
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) Reset_MeterLow);
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) Reset_MeterHigh);
-      this.ODLib.OD_Write(Block, true);
+      bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
+      return written;
     }
 
     /// <summary>
     /// 單位為0.01微米
     /// </summary>
-    public void AnalogRange(
+    public bool AnalogRange(
       byte NodeID,
       byte Index_High,
       byte Index_Low,
@@ -165,12 +169,13 @@ namespace CANopen
       int num1 = (int) (this.AnalogRange_Low * Unit);
       int num2 = (int) (this.AnalogRange_High * Unit);
       if (this.ODLib == null)
-        return;
+        return false;
       ObjectDataBlock Block = new ObjectDataBlock();
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogLow, ObjectDataType.INT, (object) num1);
       Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogHigh, ObjectDataType.INT, (object) num2);
-      this.ODLib.OD_Write(Block, true);
+      bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
+      return written;
     }
   }
 }

@@ -90,7 +90,8 @@ namespace CANopen
     /// <summary>清除PDO 表</summary>
     public void Clear()
     {
-      this.indexList.Clear();
+      if (this.indexList != null)
+        this.indexList.Clear();
       this.indexList = (List<ObjectIndex>) null;
     }
 
@@ -99,13 +100,13 @@ namespace CANopen
     {
       get
       {
-        ObjectIndex[] array = this.indexList.ToArray();
+        ObjectIndex[] array = this.indexList == null ? new ObjectIndex[0] : this.indexList.ToArray();
         return array;
       }
     }
 
     /// <summary>取得ObjectIndex類型PDO表陣列大小</summary>
-    public int Length => this.indexList.Count;
+    public int Length => this.indexList == null ? 0 : this.indexList.Count;
 
     /// <summary>取得單項PDO內容</summary>
     /// <param name="arrayIndex">陣列編號</param>

@@ -48,7 +48,7 @@ namespace CANopen
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
       byte[][] numArray = this.ConvertByte(ValueArray);
-      for (int index = 0; index < numArray.Length; ++index)
+      for (int index = 0; index < numArray.Length && (int) StartSubIndex + index <= (int) EndSubIndex; ++index)
         this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, (byte) ((uint) StartSubIndex + (uint) index), ObjectType, numArray[index]));
     }
 
@@ -209,7 +209,7 @@ namespace CANopen
         this.dataList = new List<ObjectData>();
       byte[][] numArray = this.ConvertByte(ValueArray);
       ObjectIndex[] objectIndex = IndexBlock.ObjectIndex;
-      for (int index = 0; index < numArray.Length; ++index)
+      for (int index = 0; index < numArray.Length && index < objectIndex.Length; ++index)
         this.dataList.Add(new ObjectData(NodeID, objectIndex[index].Index, objectIndex[index].Subindex, ObjectType, numArray[index]));
     }
 
@@ -225,7 +225,8 @@ namespace CANopen
     /// <summary>清除物件</summary>
     public void Clear()
     {
-      this.dataList.Clear();
+      if (this.dataList != null)
+        this.dataList.Clear();
       this.dataList = (List<ObjectData>) null;
     }
 
@@ -234,13 +235,13 @@ namespace CANopen
     {
       get
       {
-        ObjectData[] array = this.dataList.ToArray();
+        ObjectData[] array = this.dataList == null ? new ObjectData[0] : this.dataList.ToArray();
         return array;
       }
     }
 
     /// <summary>取得ObjectData陣列大小</summary>
-    public int Length => this.dataList.Count;
+    public int Length => this.dataList == null ? 0 : this.dataList.Count;
 
     public byte[][] Data
     {
@@ -274,6 +275,13 @@ namespace CANopen
       {
         switch (type.Name)
         {
+          case "Byte[]":
+            numArray = new byte[1][];
+            numArray[0] = (byte[]) objdata;
+            break;
+          case "Byte[][]":
+            numArray = (byte[][]) objdata;
+            break;
           case "Byte":
             numArray = new byte[1][];
             numArray[0] = new byte[4];
@@ -383,6 +391,7 @@ namespace CANopen
           {
             objectDataArray[index1] = this.dataList[index3];
             ++index1;
+            break;
           }
         }
       }
@@ -393,7 +402,7 @@ namespace CANopen
     {
       ObjectData objectData1 = ObjectData.Empty;
       ObjectData objectData2;
-      foreach (ObjectData objectData3 in this.dataList.ToArray())
+      foreach (ObjectData objectData3 in this.ObjectDataArray)
       {
         objectData2 = objectData3;
         if ((int) objectData2.Index == (int) index && (int) objectData2.Subindex == (int) sbuIndex)

@@ -41,10 +41,10 @@ namespace CANopen
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
       this.data = Data;
-      if (Data.Length > 4)
+      if (Data.Length != 4)
       {
         this.data = new byte[4];
-        Array.Copy((Array) Data, 0, (Array) this.data, 0, 4);
+        Array.Copy((Array) Data, 0, (Array) this.data, 0, Math.Min(Data.Length, 4));
       }
       else
         this.data = Data;
@@ -144,10 +144,10 @@ namespace CANopen
       this.subIndex = SubIndex;
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
-      if (Data.Length > 4)
+      if (Data.Length != 4)
       {
         this.data = new byte[4];
-        Array.Copy((Array) Data, 0, (Array) this.data, 0, 4);
+        Array.Copy((Array) Data, 0, (Array) this.data, 0, Math.Min(Data.Length, 4));
       }
       else
         this.data = Data;
@@ -256,9 +256,10 @@ namespace CANopen
       get => this.data;
       set
       {
-        if (value.Length > 4)
+        if (value.Length != 4)
         {
-          for (int index = 0; index < 4; ++index)
+          this.data = new byte[4];
+          for (int index = 0; index < 4 && index < value.Length; ++index)
             this.data[index] = value[index];
         }
         else
@@ -309,6 +310,8 @@ namespace CANopen
       byte[] dataBytes = ObjectData.GetDataBytes();
       if (!this.EqualsIndex(ObjectData))
         return false;
+      if (dataBytes == null || this.data == null)
+        return dataBytes == this.data;
       if (dataBytes.Length != this.data.Length)
         return false;
       bool Fetch_OD_Data_same_flag = true;
@@ -406,7 +409,7 @@ namespace CANopen
 
     public unsafe double GetDataToDouble()
     {
-      double num = 0.0;
+      float num = 0.0f;
       if (this.data == null)
         return num;
       byte* numPtr1 = (byte*) &num;

@@ -134,7 +134,7 @@ namespace WinDasControl.EpecControler
         /// <param name="Index_Low"></param>
         /// <param name="SubIndex_MeterHigh"></param>
         /// <param name="SubIndex_MeterLow"></param>
-        public void Calibration(byte Index_High, byte Index_Low,
+        public bool Calibration(byte Index_High, byte Index_Low,
             byte SubIndex_MeterHigh, byte SubIndex_MeterLow)
         {
             Calibration();
@@ -147,9 +147,10 @@ namespace WinDasControl.EpecControler
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterHigh,
                (byte)PrivatorObjectCommand.ObjectWrite_32Bit, MeterHigh);
 
-            ODLib.OD_Write(param, true);
+            bool written = ODLib.OD_Write(param, true);
 
             param.Clear();
+            return written;
         }
         /// <summary>
         /// 제로/풀스캘일 미터링 값을 리셋한다.
@@ -160,7 +161,7 @@ namespace WinDasControl.EpecControler
         /// <param name="SubIndex_MeterLow"></param>
         /// <param name="Reset_MeterHigh"></param>
         /// <param name="Reset_MeterLow"></param>
-        public void Reset(byte Index_High, byte Index_Low,
+        public bool Reset(byte Index_High, byte Index_Low,
             byte SubIndex_MeterHigh, byte SubIndex_MeterLow,
             int Reset_MeterHigh, int Reset_MeterLow)
         {
@@ -172,9 +173,10 @@ namespace WinDasControl.EpecControler
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_MeterHigh,
                 (byte)PrivatorObjectCommand.ObjectWrite_32Bit, Reset_MeterHigh);
 
-            ODLib.OD_Write(param, true);
+            bool written = ODLib.OD_Write(param, true);
 
             param.Clear();
+            return written;
         }
         /// <summary>
         /// 신호 명확성을 위해 임의의 Sensor 기준을 추가한다.
@@ -184,7 +186,7 @@ namespace WinDasControl.EpecControler
         /// <param name="SubIndex_AnalogHigh"></param>
         /// <param name="SubIndex_AnalogLow"></param>
         /// <param name="Unit"></param>
-        public void AnalogRange(byte Index_High, byte Index_Low,
+        public bool AnalogRange(byte Index_High, byte Index_Low,
             byte SubIndex_AnalogHigh,
             byte SubIndex_AnalogLow,
             double Unit)
@@ -201,9 +203,10 @@ namespace WinDasControl.EpecControler
             param.Add(CANID.Empty, Index_High, Index_Low, SubIndex_AnalogHigh,
                 (byte)PrivatorObjectCommand.ObjectWrite_32Bit, pAnalog_High);
 
-            ODLib.OD_Write(param, true);
+            bool written = ODLib.OD_Write(param, true);
 
             param.Clear();
+            return written;
         }
     }
 }

@@ -56,6 +56,7 @@ namespace CANopen
             MeterRange_High = 0;
             AnalogRange_Low = 500;
             AnalogRange_High = 4500;
+            Unit = 1;
         }
         /// <summary>
         /// 初始化元件
@@ -68,6 +69,7 @@ namespace CANopen
             MeterRange_High = 0;
             AnalogRange_Low = 500;
             AnalogRange_High = 4500;
+            Unit = 1;
         }
         /// <summary>
         /// 取消類別的引用
@@ -148,8 +150,8 @@ namespace CANopen
             double a, x;
             a = (MeterRange_High - MeterRange_Low) / (AnalogRange_High - AnalogRange_Low);
             x = ((CalibrationAnalog - AnalogRange_Low) * a) + MeterRange_Low;
-            MeterLow = (int)Math.Round((MeterRange_Low - x) * Unit, 1);
-            MeterHigh = (int)Math.Round((MeterRange_High - x) * Unit, 1);
+            MeterLow = (int)Math.Round((MeterRange_Low - x) * Unit);
+            MeterHigh = (int)Math.Round((MeterRange_High - x) * Unit);
         }
         /// <summary>
         /// 將演算後的數據資料，寫入暫存物件資料庫。
@@ -159,15 +161,16 @@ namespace CANopen
         /// <param name="Index_Low">控制器的SDO-Index LowByte</param>
         /// <param name="SubIndex_MeterHigh">控制器的SDO-SubIndex 上限</param>
         /// <param name="SubIndex_MeterLow">控制器的SDO-SubIndex 下限</param>
-        public void Calibration(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_MeterHigh, byte SubIndex_MeterLow)
+        public bool Calibration(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_MeterHigh, byte SubIndex_MeterLow)
         {
             Calibration();
             ObjectDataBlock Data;
             Data = new ObjectDataBlock();
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, MeterLow);
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, MeterHigh);
-            ODLib.OD_Write(Data, true);
+            bool written = ODLib.OD_Write(Data, true);
             Data.Clear();
+            return written;
         }
         /// <summary>
         /// 校正歸零。
@@ -179,14 +182,15 @@ namespace CANopen
         /// <param name="SubIndex_MeterLow">控制器的SDO-SubIndex 下限</param>
         /// <param name="Reset_MeterHigh">上限重設值</param>
         /// <param name="Reset_MeterLow">下限重設值</param>
-        public void Reset(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_MeterHigh, byte SubIndex_MeterLow, int Reset_MeterHigh, int Reset_MeterLow)
+        public bool Reset(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_MeterHigh, byte SubIndex_MeterLow, int Reset_MeterHigh, int Reset_MeterLow)
         {
             ObjectDataBlock Data;
             Data = new ObjectDataBlock();
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, Reset_MeterLow);
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, Reset_MeterHigh);
-            ODLib.OD_Write(Data, true);
+            bool written = ODLib.OD_Write(Data, true);
             Data.Clear();
+            return written;
         }
         /// <summary>
         /// 將類比量的上下範圍，寫入暫存物件資料庫。
@@ -197,7 +201,7 @@ namespace CANopen
         /// <param name="SubIndex_AnalogHigh">控制器的SDO-SubIndex 類比量上限</param>
         /// <param name="SubIndex_AnalogLow">控制器的SDO-SubIndex 類比量下限</param>
         /// <param name="Unit">類比量的縮放單位。資料乘上單位，為0時視為1</param>
-        public void AnalogRange(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_AnalogHigh, byte SubIndex_AnalogLow, double Unit)
+        public bool AnalogRange(byte NodeID, byte Index_High, byte Index_Low, byte SubIndex_AnalogHigh, byte SubIndex_AnalogLow, double Unit)
         {
             if (Unit == 0)
                 Unit = 1;
@@ -207,8 +211,9 @@ namespace CANopen
             Data = new ObjectDataBlock();
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_AnalogLow, ObjectDataType.INT, AnalogLow);
             Data.Add(NodeID, Index_High, Index_Low, SubIndex_AnalogHigh, ObjectDataType.INT, AnalogHigh);
-            ODLib.OD_Write(Data, true);
+            bool written = ODLib.OD_Write(Data, true);
             Data.Clear();
+            return written;
         }
 
     }

@@ -226,15 +226,15 @@ namespace CANopen
                 case CalibrationType.Zero:
                     a = (MeterRange_End - MeterRange_Start) / (SignalRange_High - SignalRange_Low);
                     x = (InputSig - SignalRange_Low) * a + MeterRange_Start;
-                    MeterLow = (int)Math.Round((MeterRange_Start - x) * Multiply, 1);
-                    MeterHigh = (int)Math.Round((MeterRange_End - x) * Multiply, 1);
+                    MeterLow = (int)Math.Round((MeterRange_Start - x) * Multiply);
+                    MeterHigh = (int)Math.Round((MeterRange_End - x) * Multiply);
                     break;
                 case CalibrationType.Rnage:
                     a = (MeterRange_End - MeterRange_Start) / (InputStop - InputStart);
                     x = MeterRange_Start - (InputStart * a);
 
-                    MeterLow = (int)Math.Round((((SignalRange_Low) * (a)) + x) * Multiply, 1);
-                    MeterHigh = (int)Math.Round((((SignalRange_High) * (a)) + x) * Multiply, 1);
+                    MeterLow = (int)Math.Round((((SignalRange_Low) * (a)) + x) * Multiply);
+                    MeterHigh = (int)Math.Round((((SignalRange_High) * (a)) + x) * Multiply);
                     break;
             }
 
@@ -247,15 +247,16 @@ namespace CANopen
         /// <param name="SubIndex_MeterLow">控制器的SDO-SubIndex 下限</param>
         /// <param name="SubIndex_MeterHigh">控制器的SDO-SubIndex 上限</param>
         /// <param name="DataType">寫入的資料型別</param>
-        public void ParameterSave(UInt32 NodeID, UInt16 Index, UInt16 SubIndex_MeterLow, UInt16 SubIndex_MeterHigh, ObjectDataType DataType)
+        public bool ParameterSave(UInt32 NodeID, UInt16 Index, UInt16 SubIndex_MeterLow, UInt16 SubIndex_MeterHigh, ObjectDataType DataType)
         {
             Calibration();
             ObjectDataBlock Data;
             Data = new ObjectDataBlock();
             Data.Add(NodeID, Index, SubIndex_MeterLow, DataType, MeterLow);
             Data.Add(NodeID, Index, SubIndex_MeterHigh, DataType, MeterHigh);
-            ODLib.OD_Write(Data, true);
+            bool written = ODLib.OD_Write(Data, true);
             Data.Clear();
+            return written;
         }
     }
 }
