@@ -42,6 +42,9 @@ public class DasTests
         Assert.Equal("00-21-01-2C-01-00-00", BitConverter.ToString(data.Union));
         Assert.Equal("F0-02-06-23-00-21-01-2C-01-00-00-7A-E0", BitConverter.ToString(data.SerialUnion));
         Assert.Equal("602", data.ID.Union);
+        // a two-byte value and a two-byte ID are filled up to four bytes
+        Assert.Equal("00-21-01-2C-01-00-00", BitConverter.ToString(new DasData(new CANID(0x02, 0x06), 0x21, 0x00, 1, 0x2B, new byte[] { 0x2C, 0x01 }).Union));
+        Assert.Equal("582", new CANID(new byte[] { 0x82, 0x05 }).Union);
 
         DasDataBlock block = new DasDataBlock(new CANID(0x02, 0x06), 0x21, 0x00, 1, 3, 0x23, new[] { 10, 20, -1 });
         Assert.Equal(new byte[] { 1, 2, 3 }, block.DasData.Select(d => d.Subindex));
@@ -78,6 +81,14 @@ public class DasTests
         PrivatorIndexBlock partly = new PrivatorIndexBlock(0x21, 0x00, 1, 1);
         partly.Add(0x30, 0x00, 1);
         Assert.Single(block.GetRagne(partly));
+
+        // a short value is filled up to four bytes; empty and cleared blocks hold nothing
+        Assert.Equal("04-00-21-01-05-00-00-00", BitConverter.ToString(new PrivatorData(CANID.Empty, 0x21, 0x00, 1, write32, new byte[] { 5 }).Union));
+        Assert.Equal(0, new PrivatorIndexBlock().Length);
+        Assert.Empty(new PrivatorIndexBlock().PrivatorIndex);
+        block.Clear();
+        Assert.Equal(0, block.Length);
+        Assert.Empty(block.Union);
     }
 
     [Fact]

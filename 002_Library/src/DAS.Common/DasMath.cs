@@ -131,7 +131,7 @@ namespace WinDasControl
             {
                 n *= 10;
             }
-            return (int)(number * n) / (double)n;
+            return Math.Floor(number * n) / n;
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace WinDasControl
                         for (int l = 0; l <= idep - 1; l++)
                         {
 
-                            Swap(ref b[jrow, l], ref b[irow, l]);
+                            Swap(ref recond[jrow, l], ref recond[irow, l]);
                         }
                     }
                 }

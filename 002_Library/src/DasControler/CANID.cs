@@ -25,10 +25,10 @@ namespace WinDasControl.DasControler
         /// <param name="ID"></param>
         public CANID(byte[] ID)
         {
-            if (ID.Length > 4)
+            if (ID.Length != 4)
             {
                 id = new byte[4];
-                Array.Copy(ID, 0, id, 0, id.Length);
+                Array.Copy(ID, 0, id, 0, Math.Min(ID.Length, 4));
             }
             else
             {

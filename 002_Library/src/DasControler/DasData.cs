@@ -29,10 +29,10 @@ namespace WinDasControl.DasControler
             subindex = SubIndex;
             dataType = DataType;
             data = Data;
-            if (Data.Length > 4)
+            if (Data.Length != 4)
             {
                 data = new byte[4];
-                Array.Copy(Data, 0, data, 0, 4);
+                Array.Copy(Data, 0, data, 0, Math.Min(Data.Length, 4));
             }
             else
             {
@@ -102,10 +102,10 @@ namespace WinDasControl.DasControler
             indexLow = Dasindex.IndexLow;
             subindex = Dasindex.SubIndex;
             dataType = DataType;
-            if (Data.Length > 4)
+            if (Data.Length != 4)
             {
                 data = new byte[4];
-                Array.Copy(Data, 0, data, 0, 4);
+                Array.Copy(Data, 0, data, 0, Math.Min(Data.Length, 4));
             }
             else
             {
@@ -565,7 +565,8 @@ namespace WinDasControl.DasControler
         /// </summary>
         public void Clear()
         {
-            indexList.Clear();
+            if (indexList != null)
+                indexList.Clear();
             indexList = null;
         }
         /// <summary>
@@ -575,7 +576,7 @@ namespace WinDasControl.DasControler
         {
             get
             {
-                DasIndex[] outdata = indexList.ToArray();
+                DasIndex[] outdata = indexList == null ? new DasIndex[0] : indexList.ToArray();
                 return outdata;
             }
         }
@@ -730,7 +731,8 @@ namespace WinDasControl.DasControler
         /// </summary>
         public void Clear()
         {
-            dataList.Clear();
+            if (dataList != null)
+                dataList.Clear();
             dataList = null;
         }
 
@@ -786,7 +788,7 @@ namespace WinDasControl.DasControler
         {
             get
             {
-                DasData[] outdata = dataList.ToArray();
+                DasData[] outdata = dataList == null ? new DasData[0] : dataList.ToArray();
                 return outdata;
             }
         }

@@ -27,10 +27,10 @@ namespace WinDasControl.PrivatorControler
             id = CANID;
             index = new PrivatorIndex(IndexHigh, IndexLow, SubIndex);
             objectCommand = ObjectCommand;
-            if (Data.Length > 4)
+            if (Data.Length != 4)
             {
                 data = new byte[4];
-                Array.Copy(Data, 0, data, 0, 4);
+                Array.Copy(Data, 0, data, 0, Math.Min(Data.Length, 4));
             }
             else
             {

@@ -100,7 +100,7 @@ namespace WinDasControl.PrivatorControler
 
         public void Clear()
         {
-            dataList.Clear();
+            if (dataList != null) dataList.Clear();
             dataList = null;
         }
 
@@ -111,7 +111,7 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                PrivatorData[] returndata = this.dataList.ToArray();
+                PrivatorData[] returndata = this.dataList == null ? new PrivatorData[0] : this.dataList.ToArray();
                 return returndata;
             }
         }
@@ -120,7 +120,7 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                return this.dataList.Count;
+                return this.dataList == null ? 0 : this.dataList.Count;
             }
         }
 
@@ -260,6 +260,7 @@ namespace WinDasControl.PrivatorControler
                     {
                         epecdata[number1] = dataList[DataArrayIndex];
                         number1++;
+                        break;
                     }
                 }
             }

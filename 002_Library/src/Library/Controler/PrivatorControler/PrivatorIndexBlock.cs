@@ -59,7 +59,7 @@ namespace WinDasControl.PrivatorControler
 
         public void Clear()
         {
-            indexList.Clear();
+            if (indexList != null) indexList.Clear();
             indexList = null;
         }
 
@@ -69,7 +69,7 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                PrivatorIndex[] data = this.indexList.ToArray();
+                PrivatorIndex[] data = this.indexList == null ? new PrivatorIndex[0] : this.indexList.ToArray();
                 return data;
             }
         }
@@ -80,7 +80,7 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                return this.indexList.Count;
+                return this.indexList == null ? 0 : this.indexList.Count;
             }
         }
 

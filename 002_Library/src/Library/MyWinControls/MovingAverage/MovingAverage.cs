@@ -32,7 +32,7 @@ namespace WinDasControl
                 {
                     returnvalue += averageArray[index];
                 }
-                returnvalue /= ValueSetCount;
+                if (ValueSetCount > 0) returnvalue /= ValueSetCount;
             }
             else {
             returnvalue = DasMath.Average(averageArray);
