@@ -60,6 +60,10 @@ public class ExcelTests : IDisposable
         Assert.Equal(new[] { "x", "y" }, new[] { editor.GetValue(1, 2), editor.GetValue(2, 2) });
         Assert.Equal(new[] { new[] { "1", "2" }, new[] { "3", "4" } }, editor.GetValue("C5", "D6"));
         Assert.Equal(new[] { new[] { "cell", "x" }, new[] { "-----", "y" } }, editor.GetValue("A1", "B2"));
+        // a range smaller than the data takes only what fits: H1 alone, and K1 alone of a table
+        editor.SetValue(1, 8, 1, 8, new[] { new[] { "p", "q" }, new[] { "r", "s" } });
+        editor.SetValue("K1", "K1", Table(), false);
+        Assert.Equal(new[] { new[] { "p", "-----", "-----", "a", "-----" }, new[] { "-----", "-----", "-----", "-----", "-----" } }, editor.GetValue("H1", "L2"));
 
         // tables: 0-based start cells; with its header row, and without it from row 11
         editor.SetValue(6, 0, Table(), true);
@@ -67,6 +71,7 @@ public class ExcelTests : IDisposable
         DataTable withHeader = new DataTable();
         editor.GetValue(6, 0, 8, 1, ref withHeader, true);
         Assert.Equal("Value", withHeader.Columns[1].ColumnName);
+        Assert.Equal("Sheet1", withHeader.TableName);
         Assert.Equal(new object[] { "b", "2" }, withHeader.Rows[1].ItemArray);
         DataTable withoutHeader = new DataTable();
         editor.GetValue("A11", "B12", ref withoutHeader, false);
@@ -91,6 +96,8 @@ public class ExcelTests : IDisposable
         File.WriteAllText(text, "not a workbook");
         Exception error = Assert.Throws<Exception>(() => DasExcelOleDb.Import(text, true));
         Assert.Contains("엑셀 파일형식이 아닙니다", error.Message);
+        using (new FileStream(text, FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.Contains("엑셀 파일형식이 아닙니다", Assert.Throws<Exception>(() => DasExcelOleDb.Import(text, true)).Message);
         Assert.Null(DasExcelOleDb.Import(Path.Combine(folder, "missing.xls"), "Sheet1"));
         Assert.False(DasExcelOleDb.Export((DataTable)null, text, "Sheet1"));
     }

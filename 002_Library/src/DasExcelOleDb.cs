@@ -37,7 +37,7 @@ namespace WinDasControl.Data
             int fileType = -1;
 
             FileInfo info = new FileInfo(XlsFile);
-            FileStream stream = info.Open(FileMode.Open);
+            FileStream stream = info.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             try
             {
                 byte[] checkCode = new byte[5];
@@ -80,7 +80,7 @@ namespace WinDasControl.Data
 
             for (int dtCol = 0; dtCol < Table.Columns.Count; dtCol++)
             {
-                Query += Table.Columns[dtCol].ColumnName + " text";
+                Query += "[" + Table.Columns[dtCol].ColumnName + "] text";
 
                 if (dtCol < Table.Columns.Count - 1)
                     Query += ", ";
@@ -118,7 +118,7 @@ namespace WinDasControl.Data
         private static OleDbConnection CreateConnection(string ExcelPath)
         {
             OleDbConnectionStringBuilder OLEConnStr = new OleDbConnectionStringBuilder();
-            int pType = 0;
+            int pType = Path.GetExtension(ExcelPath).ToLower() == ".xlsx" ? 1 : 0;
 
             if (File.Exists(ExcelPath))
             {
@@ -349,17 +349,17 @@ namespace WinDasControl.Data
 
                             //Add the line
                             //Temporarily hard-code the field length as 255
-                            sbColumns.Append("[" + dataColumn.ColumnName.Replace("'", "''") + "]" +
+                            sbColumns.Append("[" + dataColumn.ColumnName + "]" +
                                 " CHAR(255)");
 
                             //column list for INSERT statement
-                            sbColumns_Insert.Append(dataColumn.ColumnName.Replace("'", "''"));
+                            sbColumns_Insert.Append("[" + dataColumn.ColumnName + "]");
                         }
 
                         //Create the new table
                         columns = sbColumns.ToString();
                         pCmd = new OleDbCommand(
-                            "CREATE TABLE " + TableName + "(" +
+                            "CREATE TABLE [" + TableName + "](" +
                             columns + ")", pConn);
                         pCmd.ExecuteNonQuery();
 
@@ -413,6 +413,8 @@ namespace WinDasControl.Data
                 }
                 catch
                 {
+                    pResult = false;
+                    File.Delete(temporaryPath);
                 }
                 #endregion
             }

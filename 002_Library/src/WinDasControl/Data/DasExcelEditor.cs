@@ -40,7 +40,7 @@ namespace WinDasControl.Data
                 if (!File.Exists(filePath))
                 {
                     objBook = objBooks.Add(Type.Missing);
-                    objBook.SaveAs(filePath, Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal,
+                    objBook.SaveAs(filePath, FileFormat(filePath),
                        Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     objBook.Close(false, Type.Missing, Type.Missing);
                     objBook = null;
@@ -77,7 +77,7 @@ namespace WinDasControl.Data
                 if (!File.Exists(filePath))
                 {
                     objBook = objBooks.Add(Type.Missing);
-                    objBook.SaveAs(filePath, Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal,
+                    objBook.SaveAs(filePath, FileFormat(filePath),
                        Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     objBook.Close(false, Type.Missing, Type.Missing);
                     objBook = null;
@@ -141,10 +141,10 @@ namespace WinDasControl.Data
         /// <param name="index">Index of the sheet</param>
         public void DeleteSheet(int index)
         {
-            objApp.DisplayAlerts = false;
-
             if (objSheets.Count < index)
                 return;
+
+            objApp.DisplayAlerts = false;
 
             ((Microsoft.Office.Interop.Excel._Worksheet)(objSheets[index])).Delete();
             
@@ -228,21 +228,21 @@ namespace WinDasControl.Data
             // 行の数を調整
             if (endRow - startRow < strDataArray.Length)
             { // 行の数が、指定した範囲と数より大きい場合
-                intMaxRow = strDataArray.Length;
+                intMaxRow = endRow - startRow + 1;
             }
             else
             {
-                intMaxRow = endRow - startRow + 1;
+                intMaxRow = strDataArray.Length;
             }
 
             // 列の数を調整
             if (endColumn - startColumn < strDataArray[0].Length)
             { // 列の数が、指定した範囲と数より大きい場合
-                intMaxColumn = strDataArray[0].Length;
+                intMaxColumn = endColumn - startColumn + 1;
             }
             else
             {
-                intMaxColumn = endColumn - startColumn + 1;
+                intMaxColumn = strDataArray[0].Length;
             }
 
             try
@@ -299,16 +299,16 @@ namespace WinDasControl.Data
             Int32 iMaxColumn;
 
             // 行の数を調整
-            iMaxRow = endRow - startRow + 1;
-            iMaxColumn = endColumn - startColumn + 1;
+            iMaxRow = dataTable.Rows.Count;
+            iMaxColumn = dataTable.Columns.Count;
             if (endRow - startRow < dataTable.Rows.Count)
             { // 行の数が、指定した範囲と数より大きい場合
-                iMaxRow = dataTable.Rows.Count;
+                iMaxRow = endRow - startRow + 1;
             }
             // 列の数を調整
             if (endColumn - startColumn < dataTable.Columns.Count)
             { // 列の数が、指定した範囲と数より大きい場合
-                iMaxColumn = dataTable.Columns.Count;
+                iMaxColumn = endColumn - startColumn + 1;
             }
             try
             {
@@ -423,8 +423,8 @@ namespace WinDasControl.Data
         /// <param name="strDataArray"></param>
         public void SetValue(String startCell, String[][] strDataArray)
         {
-            Int32 iMaxRow = strDataArray.Length;
-            Int32 iMaxColumn = strDataArray[0].Length;
+            Int32 iMaxRow = Int32.Parse(System.Text.RegularExpressions.Regex.Replace(startCell, @"\D", "")) + strDataArray.Length - 1;
+            Int32 iMaxColumn = AlphabetToInt(System.Text.RegularExpressions.Regex.Replace(startCell, @"\d", "")) + strDataArray[0].Length - 1;
 
             String endCell = IntToAlphabet(iMaxColumn) + iMaxRow.ToString();
 
@@ -528,9 +528,9 @@ namespace WinDasControl.Data
                         }
                         aTable.Rows.Add(rowstring);
                     }
-                    getTable.TableName = objSheet.Name;
-
                     getTable = aTable.Copy();
+
+                    getTable.TableName = objSheet.Name;
                 }
             }
             catch (Exception e)
@@ -567,7 +567,7 @@ namespace WinDasControl.Data
             try
             {
                 range = objSheet.get_Range(cell, Type.Missing);
-                String strValue = (String)range.Cells.Value2;
+                String strValue = range.Cells.Value2?.ToString();
 
                 return strValue;
             }
@@ -657,7 +657,7 @@ namespace WinDasControl.Data
 
                 if (newCreatFlag)
                 { // 新規作成での切り替え
-                    SaveAsDialog();
+                    return SaveAsDialog();
                 }
                 else
                 {
@@ -701,7 +701,7 @@ namespace WinDasControl.Data
                 objApp.Visible = false;
                 objApp.UserControl = false;
 
-                objBook.SaveAs(filePath, Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal,
+                objBook.SaveAs(filePath, FileFormat(filePath),
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -733,7 +733,7 @@ namespace WinDasControl.Data
                 objApp.UserControl = false;
                 objSheet.Name = sheetName;
 
-                objBook.SaveAs(filePath, Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal,
+                objBook.SaveAs(filePath, FileFormat(filePath),
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -850,6 +850,12 @@ namespace WinDasControl.Data
             {
                 throw new Exception("Exception: Conversion to string array");
             }
+        }
+        Microsoft.Office.Interop.Excel.XlFileFormat FileFormat(String filePath)
+        {
+            if (Path.GetExtension(filePath).ToLower() == ".xlsx")
+                return Microsoft.Office.Interop.Excel.XlFileFormat.xlOpenXMLWorkbook;
+            return Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal;
         }
         String IntToAlphabet(int column)
         {
