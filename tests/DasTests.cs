@@ -52,6 +52,9 @@ public class DasTests
         Assert.Equal("F0-02-06-23-00-21-03-FF-FF-FF-FF-4B-E0", BitConverter.ToString(block.SerialUnion[2]));
         Assert.True(block.DasData[0].Equals(new DasData(new CANID(0, 0), 0x21, 0x00, 1, 0, 10)));
         Assert.False(block.DasData[0].Equals(block.DasData[1]));
+        // values beyond the end subindex or the subindex array are left out
+        Assert.Equal(2, new DasDataBlock(new CANID(0x02, 0x06), 0x21, 0x00, 1, 2, 0x23, new[] { 1, 2, 3 }).DasData.Length);
+        Assert.Single(new DasDataBlock(new CANID(0x02, 0x06), 0x21, 0x00, new byte[] { 4 }, 0x23, new[] { 1, 2 }).DasData);
 
         // received records (index, subindex, data) become DasData of the DAS unit 0x0582
         DasData[] received = new ODEventArgs(block.DasData).ReceiveDasData;
@@ -84,6 +87,7 @@ public class DasTests
 
         // a short value is filled up to four bytes; empty and cleared blocks hold nothing
         Assert.Equal("04-00-21-01-05-00-00-00", BitConverter.ToString(new PrivatorData(CANID.Empty, 0x21, 0x00, 1, write32, new byte[] { 5 }).Union));
+        Assert.Equal(2, new PrivatorDataBlock(CANID.Empty, 0x21, 0x00, 1, 2, write32, new[] { 1, 2, 3 }).Length);
         Assert.Equal(0, new PrivatorIndexBlock().Length);
         Assert.Empty(new PrivatorIndexBlock().PrivatorIndex);
         block.Clear();

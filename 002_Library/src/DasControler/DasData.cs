@@ -604,7 +604,7 @@ namespace WinDasControl.DasControler
 
             byte[][] byteValue = ConvertByte(ValueArray);
 
-            for (int i = 0; i < byteValue.Length; i++)
+            for (int i = 0; i < byteValue.Length && StartSubIndex + i <= EndSubIndex; i++)
             {
                 dataList.Add(new DasData(CANID, IndexHigh, IndexLow, (byte)(StartSubIndex + i), DataType, byteValue[i]));
             }
@@ -624,7 +624,7 @@ namespace WinDasControl.DasControler
 
             byte[][] byteValue = ConvertByte(ValueArray);
 
-            for (int i = 0; i < byteValue.Length; i++)
+            for (int i = 0; i < byteValue.Length && i < SubIndexBlock.Length; i++)
             {
                 dataList.Add(new DasData(CANID, IndexHigh, IndexLow, SubIndexBlock[i], DataType, byteValue[i]));
             }
@@ -642,7 +642,7 @@ namespace WinDasControl.DasControler
 
             byte[][] byteValue = ConvertByte(ValueArray);
             DasIndex[] dasindex = IndexBlock.DasIndex;
-            for (int i = 0; i < byteValue.Length; i++)
+            for (int i = 0; i < byteValue.Length && i < dasindex.Length; i++)
             {
                 dataList.Add(new DasData(CANID, dasindex[i].IndexHigh, dasindex[i].IndexLow, dasindex[i].SubIndex, DataType, byteValue[i]));
             }
@@ -678,7 +678,7 @@ namespace WinDasControl.DasControler
             if (dataList == null)
                 dataList = new System.Collections.Generic.List<DasData>();
             byte[][] byteValue = ConvertByte(ValueArray);
-            for (int i = 0; i < byteValue.Length; i++)
+            for (int i = 0; i < byteValue.Length && StartSubIndex + i <= EndSubIndex; i++)
             {
                 dataList.Add(new DasData(CANID, IndexHigh, IndexLow, (byte)(StartSubIndex + i), DataType, byteValue[i]));
             }
@@ -696,7 +696,7 @@ namespace WinDasControl.DasControler
                 dataList = new System.Collections.Generic.List<DasData>();
             byte[][] byteValue = ConvertByte(ValueArray);
             DasIndex[] dasindex = IndexBlock.DasIndex;
-            for (int i = 0; i < byteValue.Length; i++)
+            for (int i = 0; i < byteValue.Length && i < dasindex.Length; i++)
             {
                 dataList.Add(new DasData(CANID, dasindex[i].IndexHigh, dasindex[i].IndexLow, dasindex[i].SubIndex, DataType, byteValue[i]));
             }

@@ -13,7 +13,7 @@ namespace WinDasControl.PrivatorControler
         {
             dataList = new List<PrivatorData>();
             byte[][] value = ConvertByte(ValueArray);
-            for (int index = 0; index < value.Length; index++)
+            for (int index = 0; index < value.Length && StartSubIndex + index <= EndSubIndex; index++)
             {
                 dataList.Add(new PrivatorData(CANID, IndexHigh, IndexLow, (byte)(StartSubIndex + index), ObjectCommand, value[index]));
             }
@@ -23,7 +23,7 @@ namespace WinDasControl.PrivatorControler
         {
             this.dataList = new List<PrivatorData>();
             byte[][] value = ConvertByte(ValueArray);
-            for (int index = 0; index < value.Length; index++)
+            for (int index = 0; index < value.Length && index < SubIndexBlock.Length; index++)
             {
                 this.dataList.Add(new PrivatorData(CANID, IndexHigh, IndexLow, SubIndexBlock[index], ObjectCommand, value[index]));
             }
@@ -34,7 +34,7 @@ namespace WinDasControl.PrivatorControler
             this.dataList = new List<PrivatorData>();
             byte[][] value = ConvertByte(ValueArray);
             PrivatorIndex[] epecindex = IndexBlock.PrivatorIndex;
-            for (int index = 0; index < value.Length; index++)
+            for (int index = 0; index < value.Length && index < epecindex.Length; index++)
             {
                 this.dataList.Add(new PrivatorData(CANID, epecindex[index].IndexHigh, epecindex[index].IndexLow, epecindex[index].SubIndex, ObjectCommand, value[index]));
             }
@@ -56,7 +56,7 @@ namespace WinDasControl.PrivatorControler
 
             byte[][] value = ConvertByte(ValueArray);
 
-            for (int index = 0; index < value.Length; index++)
+            for (int index = 0; index < value.Length && StartSubIndex + index <= EndSubIndex; index++)
             {
                 this.dataList.Add(new PrivatorData(CANID, IndexHigh, IndexLow, (byte)(StartSubIndex + index), ObjectCommand, value[index]));
             }
@@ -69,7 +69,7 @@ namespace WinDasControl.PrivatorControler
             byte[][] value = ConvertByte(ValueArray);
 
             PrivatorIndex[] epecindex = IndexBlock.PrivatorIndex;
-            for (int index = 0; index < value.Length; index++)
+            for (int index = 0; index < value.Length && index < epecindex.Length; index++)
             {
                 this.dataList.Add(new PrivatorData(CANID, epecindex[index].IndexHigh, epecindex[index].IndexLow, epecindex[index].SubIndex, ObjectCommand, value[index]));
             }
