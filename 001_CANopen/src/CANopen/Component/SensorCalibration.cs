@@ -249,6 +249,8 @@ namespace CANopen
         /// <param name="DataType">寫入的資料型別</param>
         public bool ParameterSave(UInt32 NodeID, UInt16 Index, UInt16 SubIndex_MeterLow, UInt16 SubIndex_MeterHigh, ObjectDataType DataType)
         {
+            if (Type == CalibrationType.Rnage && InputStop == InputStart)
+                return false;
             Calibration();
             ObjectDataBlock Data;
             Data = new ObjectDataBlock();
