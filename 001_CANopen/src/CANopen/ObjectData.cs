@@ -37,14 +37,13 @@ namespace CANopen
         IndexLow,
         IndexHigh
       });
-      this.subIndex = (ushort) SubIndex;
+      this.subIndex = SubIndex;
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
-      this.data = Data;
       if (Data.Length != 4)
       {
         this.data = new byte[4];
-        Array.Copy((Array) Data, 0, (Array) this.data, 0, Math.Min(Data.Length, 4));
+        Array.Copy(Data, 0, this.data, 0, Math.Min(Data.Length, 4));
       }
       else
         this.data = Data;
@@ -73,18 +72,15 @@ namespace CANopen
         IndexLow,
         IndexHigh
       });
-      this.subIndex = (ushort) SubIndex;
+      this.subIndex = SubIndex;
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
       this.data = new byte[4];
-      byte* numPtr1 = (byte*) &Data;
-      byte* numPtr2 = (byte*) &Data + 1;
-      byte* numPtr3 = (byte*) &Data + 2;
-      byte* numPtr4 = (byte*) &Data + 3;
-      this.data[0] = *numPtr1;
-      this.data[1] = *numPtr2;
-      this.data[2] = *numPtr3;
-      this.data[3] = *numPtr4;
+      byte* p = (byte*) &Data;
+      this.data[0] = p[0];
+      this.data[1] = p[1];
+      this.data[2] = p[2];
+      this.data[3] = p[3];
     }
 
     /// <summary>
@@ -110,18 +106,15 @@ namespace CANopen
         IndexLow,
         IndexHigh
       });
-      this.subIndex = (ushort) SubIndex;
+      this.subIndex = SubIndex;
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
       this.data = new byte[4];
-      byte* numPtr1 = (byte*) &Data;
-      byte* numPtr2 = (byte*) &Data + 1;
-      byte* numPtr3 = (byte*) &Data + 2;
-      byte* numPtr4 = (byte*) &Data + 3;
-      this.data[0] = *numPtr1;
-      this.data[1] = *numPtr2;
-      this.data[2] = *numPtr3;
-      this.data[3] = *numPtr4;
+      byte* p = (byte*) &Data;
+      this.data[0] = p[0];
+      this.data[1] = p[1];
+      this.data[2] = p[2];
+      this.data[3] = p[3];
     }
 
     /// <summary>
@@ -147,7 +140,7 @@ namespace CANopen
       if (Data.Length != 4)
       {
         this.data = new byte[4];
-        Array.Copy((Array) Data, 0, (Array) this.data, 0, Math.Min(Data.Length, 4));
+        Array.Copy(Data, 0, this.data, 0, Math.Min(Data.Length, 4));
       }
       else
         this.data = Data;
@@ -174,14 +167,11 @@ namespace CANopen
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
       this.data = new byte[4];
-      byte* numPtr1 = (byte*) &Data;
-      byte* numPtr2 = (byte*) &Data + 1;
-      byte* numPtr3 = (byte*) &Data + 2;
-      byte* numPtr4 = (byte*) &Data + 3;
-      this.data[0] = *numPtr1;
-      this.data[1] = *numPtr2;
-      this.data[2] = *numPtr3;
-      this.data[3] = *numPtr4;
+      byte* p = (byte*) &Data;
+      this.data[0] = p[0];
+      this.data[1] = p[1];
+      this.data[2] = p[2];
+      this.data[3] = p[3];
     }
 
     /// <summary>
@@ -205,14 +195,11 @@ namespace CANopen
       this.objectType = objectType;
       this.objectCommnand = CANObjectEditor.ObjectTypeToObjectCommand(objectType);
       this.data = new byte[4];
-      byte* numPtr1 = (byte*) &Data;
-      byte* numPtr2 = (byte*) &Data + 1;
-      byte* numPtr3 = (byte*) &Data + 2;
-      byte* numPtr4 = (byte*) &Data + 3;
-      this.data[0] = *numPtr1;
-      this.data[1] = *numPtr2;
-      this.data[2] = *numPtr3;
-      this.data[3] = *numPtr4;
+      byte* p = (byte*) &Data;
+      this.data[0] = p[0];
+      this.data[1] = p[1];
+      this.data[2] = p[2];
+      this.data[3] = p[3];
     }
 
     /// <summary>取得原始NodeID</summary>
@@ -289,7 +276,7 @@ namespace CANopen
     public bool isError => this.objectCommnand == ObjectCommand.Ack_Error;
 
     /// <summary>是否空資料</summary>
-    public bool isEmpty => (int) this.nodeid == 0 && (int) this.index == 0 && (int) this.subIndex == 0 || this.data == null;
+    public bool isEmpty => this.nodeid == 0 && this.index == 0 && this.subIndex == 0 || this.data == null;
 
     /// <summary>取得一筆空資料</summary>
     public static ObjectData Empty => new ObjectData();
@@ -298,7 +285,7 @@ namespace CANopen
     /// <param name="ObjectData">另一個傳送與記錄一筆標準ObjectDictionary 資料格式</param>
     public bool EqualsIndex(ObjectData ObjectData)
     {
-      return this.Index == ObjectData.Index && (int) ObjectData.Subindex == (int) this.Subindex;
+      return this.Index == ObjectData.Index && ObjectData.Subindex == this.Subindex;
     }
 
     /// <summary>
@@ -314,32 +301,29 @@ namespace CANopen
         return dataBytes == this.data;
       if (dataBytes.Length != this.data.Length)
         return false;
-      bool Fetch_OD_Data_same_flag = true;
+      bool same = true;
       for (int index = 0; index < this.data.Length; ++index)
       {
-        if ((int) dataBytes[index] != (int) this.data[index])
+        if (dataBytes[index] != this.data[index])
         {
-          Fetch_OD_Data_same_flag = false;
+          same = false;
           break;
         }
       }
-      return Fetch_OD_Data_same_flag ? true : false;
+      return same;
     }
 
     public unsafe int GetDataToInt32()
     {
-      int num = 0;
+      int value = 0;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      byte* numPtr3 = (byte*) &num + 2;
-      byte* numPtr4 = (byte*) &num + 3;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      *numPtr3 = this.data[2];
-      *numPtr4 = this.data[3];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      p[2] = this.data[2];
+      p[3] = this.data[3];
+      return value;
     }
 
     /// <summary>
@@ -347,30 +331,26 @@ namespace CANopen
     /// </summary>
     public unsafe uint GetDataToUInt32()
     {
-      uint num = 0;
+      uint value = 0;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      byte* numPtr3 = (byte*) &num + 2;
-      byte* numPtr4 = (byte*) &num + 3;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      *numPtr3 = this.data[2];
-      *numPtr4 = this.data[3];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      p[2] = this.data[2];
+      p[3] = this.data[3];
+      return value;
     }
 
     public unsafe short GetDataToInt16()
     {
-      short num = 0;
+      short value = 0;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      return value;
     }
     
     /// <summary>
@@ -378,14 +358,13 @@ namespace CANopen
     /// </summary>
     public unsafe ushort GetDataToUInt16()
     {
-      ushort num = 0;
+      ushort value = 0;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      return value;
     }
 
     /// <summary>
@@ -393,34 +372,28 @@ namespace CANopen
     /// </summary>
     public unsafe float GetDataToSingle()
     {
-      float num = 0.0f;
+      float value = 0.0f;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      byte* numPtr3 = (byte*) &num + 2;
-      byte* numPtr4 = (byte*) &num + 3;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      *numPtr3 = this.data[2];
-      *numPtr4 = this.data[3];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      p[2] = this.data[2];
+      p[3] = this.data[3];
+      return value;
     }
 
     public unsafe double GetDataToDouble()
     {
-      float num = 0.0f;
+      float value = 0.0f;
       if (this.data == null)
-        return num;
-      byte* numPtr1 = (byte*) &num;
-      byte* numPtr2 = (byte*) &num + 1;
-      byte* numPtr3 = (byte*) &num + 2;
-      byte* numPtr4 = (byte*) &num + 3;
-      *numPtr1 = this.data[0];
-      *numPtr2 = this.data[1];
-      *numPtr3 = this.data[2];
-      *numPtr4 = this.data[3];
-      return num;
+        return value;
+      byte* p = (byte*) &value;
+      p[0] = this.data[0];
+      p[1] = this.data[1];
+      p[2] = this.data[2];
+      p[3] = this.data[3];
+      return value;
     }
 
     /// <summary>
