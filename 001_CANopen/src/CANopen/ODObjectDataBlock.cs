@@ -47,9 +47,9 @@ namespace CANopen
     {
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
-      byte[][] numArray = this.ConvertByte(ValueArray);
-      for (int index = 0; index < numArray.Length && (int) StartSubIndex + index <= (int) EndSubIndex; ++index)
-        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, (byte) ((uint) StartSubIndex + (uint) index), ObjectType, numArray[index]));
+      byte[][] values = this.ConvertByte(ValueArray);
+      for (int index = 0; index < values.Length && StartSubIndex + index <= EndSubIndex; ++index)
+        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, (byte) (StartSubIndex + index), ObjectType, values[index]));
     }
 
     /// <summary>送出多筆ObjectData類型資料至將值寫入PDO表</summary>
@@ -69,9 +69,9 @@ namespace CANopen
     {
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
-      byte[][] numArray = this.ConvertByte(ValueArray);
-      for (int index = 0; index < SubIndex.Length && index < numArray.Length; ++index)
-        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, SubIndex[index], ObjectType, numArray[index]));
+      byte[][] values = this.ConvertByte(ValueArray);
+      for (int index = 0; index < SubIndex.Length && index < values.Length; ++index)
+        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, SubIndex[index], ObjectType, values[index]));
     }
 
     /// <summary>送出多筆ObjectData類型資料至將值寫入PDO表</summary>
@@ -93,9 +93,9 @@ namespace CANopen
         this.dataList = new List<ObjectData>();
       if (Value.Length > 4)
       {
-        byte[] numArray = new byte[4];
-        Array.Copy((Array) Value, 0, (Array) numArray, 0, numArray.Length);
-        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, SubIndex, ObjectType, numArray));
+        byte[] buffer = new byte[4];
+        Array.Copy(Value, 0, buffer, 0, buffer.Length);
+        this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, SubIndex, ObjectType, buffer));
       }
       else
         this.dataList.Add(new ObjectData(NodeID, IndexHigh, IndexLow, SubIndex, ObjectType, Value));
@@ -136,12 +136,12 @@ namespace CANopen
     {
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
-      byte[][] numArray = this.ConvertByte(ValueArray);
-      for (int index = 0; index < numArray.Length; ++index)
+      byte[][] values = this.ConvertByte(ValueArray);
+      for (int index = 0; index < values.Length; ++index)
       {
-        if ((int) StartSubIndex + index > (int) EndSubIndex)
+        if (StartSubIndex + index > EndSubIndex)
           break;
-        this.dataList.Add(new ObjectData(NodeID, Index, (ushort) ((uint) StartSubIndex + (uint) index), ObjectType, numArray[index]));
+        this.dataList.Add(new ObjectData(NodeID, Index, (ushort) (StartSubIndex + index), ObjectType, values[index]));
       }
     }
 
@@ -160,12 +160,12 @@ namespace CANopen
     {
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
-      byte[][] numArray = this.ConvertByte(ValueArray);
+      byte[][] values = this.ConvertByte(ValueArray);
       for (int index = 0; index < SubIndex.Length; ++index)
       {
-        if (index >= numArray.Length)
+        if (index >= values.Length)
           break;
-        this.dataList.Add(new ObjectData(NodeID, Index, SubIndex[index], ObjectType, numArray[index]));
+        this.dataList.Add(new ObjectData(NodeID, Index, SubIndex[index], ObjectType, values[index]));
       }
     }
 
@@ -186,9 +186,9 @@ namespace CANopen
         this.dataList = new List<ObjectData>();
       if (Value.Length > 4)
       {
-        byte[] numArray = new byte[4];
-        Array.Copy((Array) Value, 0, (Array) numArray, 0, numArray.Length);
-        this.dataList.Add(new ObjectData(NodeID, Index, SubIndex, ObjectType, numArray));
+        byte[] buffer = new byte[4];
+        Array.Copy(Value, 0, buffer, 0, buffer.Length);
+        this.dataList.Add(new ObjectData(NodeID, Index, SubIndex, ObjectType, buffer));
       }
       else
         this.dataList.Add(new ObjectData(NodeID, Index, SubIndex, ObjectType, Value));
@@ -207,10 +207,10 @@ namespace CANopen
     {
       if (this.dataList == null)
         this.dataList = new List<ObjectData>();
-      byte[][] numArray = this.ConvertByte(ValueArray);
+      byte[][] values = this.ConvertByte(ValueArray);
       ObjectIndex[] objectIndex = IndexBlock.ObjectIndex;
-      for (int index = 0; index < numArray.Length && index < objectIndex.Length; ++index)
-        this.dataList.Add(new ObjectData(NodeID, objectIndex[index].Index, objectIndex[index].Subindex, ObjectType, numArray[index]));
+      for (int index = 0; index < values.Length && index < objectIndex.Length; ++index)
+        this.dataList.Add(new ObjectData(NodeID, objectIndex[index].Index, objectIndex[index].Subindex, ObjectType, values[index]));
     }
 
     /// <summary>Add ObjectData</summary>
@@ -227,7 +227,7 @@ namespace CANopen
     {
       if (this.dataList != null)
         this.dataList.Clear();
-      this.dataList = (List<ObjectData>) null;
+      this.dataList = null;
     }
 
     /// <summary>取得ObjectData列表類型內容</summary>
@@ -235,8 +235,7 @@ namespace CANopen
     {
       get
       {
-        ObjectData[] array = this.dataList == null ? new ObjectData[0] : this.dataList.ToArray();
-        return array;
+        return this.dataList == null ? new ObjectData[0] : this.dataList.ToArray();
       }
     }
 
@@ -269,103 +268,103 @@ namespace CANopen
 
     private unsafe byte[][] ConvertByte(object objdata)
     {
-      byte[][] numArray = new byte[0][];
+      byte[][] values = new byte[0][];
       Type type = objdata.GetType();
       try
       {
         switch (type.Name)
         {
           case "Byte[]":
-            numArray = new byte[1][];
-            numArray[0] = (byte[]) objdata;
+            values = new byte[1][];
+            values[0] = (byte[]) objdata;
             break;
           case "Byte[][]":
-            numArray = (byte[][]) objdata;
+            values = (byte[][]) objdata;
             break;
           case "Byte":
-            numArray = new byte[1][];
-            numArray[0] = new byte[4];
-            numArray[0][0] = (byte) objdata;
+            values = new byte[1][];
+            values[0] = new byte[4];
+            values[0][0] = (byte) objdata;
             break;
           case "Int16":
-            short num1 = (short) objdata;
-            byte* numPtr1 = (byte*) &num1;
-            numArray = new byte[1][];
-            numArray[0] = new byte[4];
-            numArray[0][0] = *numPtr1;
-            numArray[0][1] = numPtr1[1];
+            short int16 = (short) objdata;
+            byte* p = (byte*) &int16;
+            values = new byte[1][];
+            values[0] = new byte[4];
+            values[0][0] = p[0];
+            values[0][1] = p[1];
             break;
           case "UInt16":
-            ushort num2 = (ushort) objdata;
-            byte* numPtr2 = (byte*) &num2;
-            numArray = new byte[1][];
-            numArray[0] = new byte[4];
-            numArray[0][0] = *numPtr2;
-            numArray[0][1] = numPtr2[1];
+            ushort uint16 = (ushort) objdata;
+            p = (byte*) &uint16;
+            values = new byte[1][];
+            values[0] = new byte[4];
+            values[0][0] = p[0];
+            values[0][1] = p[1];
             break;
           case "Int32":
-            int num3 = (int) objdata;
-            byte* numPtr3 = (byte*) &num3;
-            numArray = new byte[1][];
-            numArray[0] = new byte[4];
-            numArray[0][0] = *numPtr3;
-            numArray[0][1] = numPtr3[1];
-            numArray[0][2] = numPtr3[2];
-            numArray[0][3] = numPtr3[3];
+            int int32 = (int) objdata;
+            p = (byte*) &int32;
+            values = new byte[1][];
+            values[0] = new byte[4];
+            values[0][0] = p[0];
+            values[0][1] = p[1];
+            values[0][2] = p[2];
+            values[0][3] = p[3];
             break;
           case "Single":
-            float num4 = (float) objdata;
-            byte* numPtr4 = (byte*) &num4;
-            numArray = new byte[1][];
-            numArray[0] = new byte[4];
-            numArray[0][0] = *numPtr4;
-            numArray[0][1] = numPtr4[1];
-            numArray[0][2] = numPtr4[2];
-            numArray[0][3] = numPtr4[3];
+            float single = (float) objdata;
+            p = (byte*) &single;
+            values = new byte[1][];
+            values[0] = new byte[4];
+            values[0][0] = p[0];
+            values[0][1] = p[1];
+            values[0][2] = p[2];
+            values[0][3] = p[3];
             break;
           case "Int16[]":
-            int num5 = 0;
-            short[] numArray1 = (short[]) objdata;
-            numArray = new byte[numArray1.Length][];
-            for (int index = 0; index < numArray1.Length; ++index)
+            int int16Item = 0;
+            short[] int16Array = (short[]) objdata;
+            values = new byte[int16Array.Length][];
+            for (int index = 0; index < int16Array.Length; ++index)
             {
-              num5 = (int) numArray1[index];
-              byte* numPtr5 = (byte*) &num5;
-              numArray[index] = new byte[4];
-              numArray[index][0] = *numPtr5;
-              numArray[index][1] = numPtr5[1];
-              numArray[index][2] = numPtr5[2];
-              numArray[index][3] = numPtr5[3];
+              int16Item = int16Array[index];
+              p = (byte*) &int16Item;
+              values[index] = new byte[4];
+              values[index][0] = p[0];
+              values[index][1] = p[1];
+              values[index][2] = p[2];
+              values[index][3] = p[3];
             }
             break;
           case "Int32[]":
-            int num6 = 0;
-            int[] numArray2 = (int[]) objdata;
-            numArray = new byte[numArray2.Length][];
-            for (int index = 0; index < numArray2.Length; ++index)
+            int int32Item = 0;
+            int[] int32Array = (int[]) objdata;
+            values = new byte[int32Array.Length][];
+            for (int index = 0; index < int32Array.Length; ++index)
             {
-              num6 = numArray2[index];
-              byte* numPtr6 = (byte*) &num6;
-              numArray[index] = new byte[4];
-              numArray[index][0] = *numPtr6;
-              numArray[index][1] = numPtr6[1];
-              numArray[index][2] = numPtr6[2];
-              numArray[index][3] = numPtr6[3];
+              int32Item = int32Array[index];
+              p = (byte*) &int32Item;
+              values[index] = new byte[4];
+              values[index][0] = p[0];
+              values[index][1] = p[1];
+              values[index][2] = p[2];
+              values[index][3] = p[3];
             }
             break;
           case "Single[]":
-            float num7 = 0.0f;
-            float[] numArray3 = (float[]) objdata;
-            numArray = new byte[numArray3.Length][];
-            for (int index = 0; index < numArray3.Length; ++index)
+            float singleItem = 0.0f;
+            float[] singleArray = (float[]) objdata;
+            values = new byte[singleArray.Length][];
+            for (int index = 0; index < singleArray.Length; ++index)
             {
-              num7 = numArray3[index];
-              byte* numPtr7 = (byte*) &num7;
-              numArray[index] = new byte[4];
-              numArray[index][0] = *numPtr7;
-              numArray[index][1] = numPtr7[1];
-              numArray[index][2] = numPtr7[2];
-              numArray[index][3] = numPtr7[3];
+              singleItem = singleArray[index];
+              p = (byte*) &singleItem;
+              values[index] = new byte[4];
+              values[index][0] = p[0];
+              values[index][1] = p[1];
+              values[index][2] = p[2];
+              values[index][3] = p[3];
             }
             break;
         }
@@ -373,24 +372,24 @@ namespace CANopen
       catch
       {
       }
-      return numArray;
+      return values;
     }
 
     /// <summary>取得傳送區域內容</summary>
     /// <param name="indexblock">傳送區域Index</param>
     public ObjectData[] GetRagne(ObjectIndexBlock indexblock)
     {
-      int index1 = 0;
+      int found = 0;
       ObjectData[] objectDataArray = new ObjectData[indexblock.Length];
-      for (int index2 = 0; index2 < indexblock.Length; ++index2)
+      for (int blockIndex = 0; blockIndex < indexblock.Length; ++blockIndex)
       {
-        for (int index3 = 0; index3 < this.Length; ++index3)
+        for (int dataIndex = 0; dataIndex < this.Length; ++dataIndex)
         {
-          ObjectIndex objectIndex = indexblock.GetObjectIndex(index2);
-          if (objectIndex.Equals(this.dataList[index3].ObjectIndex))
+          ObjectIndex objectIndex = indexblock.GetObjectIndex(blockIndex);
+          if (objectIndex.Equals(this.dataList[dataIndex].ObjectIndex))
           {
-            objectDataArray[index1] = this.dataList[index3];
-            ++index1;
+            objectDataArray[found] = this.dataList[dataIndex];
+            ++found;
             break;
           }
         }
@@ -400,18 +399,16 @@ namespace CANopen
 
     public ObjectData Find(ushort index, ushort sbuIndex)
     {
-      ObjectData objectData1 = ObjectData.Empty;
-      ObjectData objectData2;
-      foreach (ObjectData objectData3 in this.ObjectDataArray)
+      ObjectData found = ObjectData.Empty;
+      foreach (ObjectData objectData in this.ObjectDataArray)
       {
-        objectData2 = objectData3;
-        if ((int) objectData2.Index == (int) index && (int) objectData2.Subindex == (int) sbuIndex)
+        if (objectData.Index == index && objectData.Subindex == sbuIndex)
         {
-          objectData1 = objectData2;
+          found = objectData;
           break;
         }
       }
-      return objectData1;
+      return found;
     }
   }
 }
