@@ -34,8 +34,8 @@ namespace CANopen
     {
       if (this.indexList == null)
         this.indexList = new List<ObjectIndex>();
-      for (int index = 0; index < (int) EndSubIndex - (int) StartSubIndex + 1; ++index)
-        this.indexList.Add(new ObjectIndex(NodeID, IndexHigh, IndexLow, (byte) ((uint) StartSubIndex + (uint) index)));
+      for (int index = 0; index < EndSubIndex - StartSubIndex + 1; ++index)
+        this.indexList.Add(new ObjectIndex(NodeID, IndexHigh, IndexLow, (byte) (StartSubIndex + index)));
     }
 
     /// <summary>加入一筆ObjectIndex類型資料至PDO表</summary>
@@ -71,8 +71,8 @@ namespace CANopen
     {
       if (this.indexList == null)
         this.indexList = new List<ObjectIndex>();
-      for (int index = 0; (int) EndSubIndex - (int) StartSubIndex + 1 > index; ++index)
-        this.indexList.Add(new ObjectIndex(NodeID, Index, (ushort) (byte) ((uint) StartSubIndex + (uint) index)));
+      for (int index = 0; index < EndSubIndex - StartSubIndex + 1; ++index)
+        this.indexList.Add(new ObjectIndex(NodeID, Index, (byte) (StartSubIndex + index)));
     }
 
     /// <summary>加入一筆ObjectIndex類型資料至PDO表</summary>
@@ -92,7 +92,7 @@ namespace CANopen
     {
       if (this.indexList != null)
         this.indexList.Clear();
-      this.indexList = (List<ObjectIndex>) null;
+      this.indexList = null;
     }
 
     /// <summary>取得ObjectIndex類型PDO表資料</summary>
@@ -100,8 +100,7 @@ namespace CANopen
     {
       get
       {
-        ObjectIndex[] array = this.indexList == null ? new ObjectIndex[0] : this.indexList.ToArray();
-        return array;
+        return this.indexList == null ? new ObjectIndex[0] : this.indexList.ToArray();
       }
     }
 

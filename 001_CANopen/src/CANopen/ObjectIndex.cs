@@ -22,7 +22,7 @@ namespace CANopen
         IndexLow,
         IndexHigh
       });
-      this.subIndex = (ushort) SubIndex;
+      this.subIndex = SubIndex;
     }
 
     /// <summary>初始化一筆ObjectDictionary Index資料</summary>
@@ -61,7 +61,7 @@ namespace CANopen
     /// <param name="ObjectIndex">ObjectIndex</param>
     public bool Equals(ObjectIndex ObjectIndex)
     {
-      return (int) this.nodeid == (int) ObjectIndex.NodeID && (int) this.index == (int) ObjectIndex.index && (int) this.subIndex == (int) ObjectIndex.subIndex;
+      return this.nodeid == ObjectIndex.NodeID && this.index == ObjectIndex.index && this.subIndex == ObjectIndex.subIndex;
     }
   }
 }
