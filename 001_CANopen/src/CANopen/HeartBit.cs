@@ -5,42 +5,30 @@ namespace CANopen
     private uint nodeID;
     private HeartState state;
 
-    public HeartBit(uint nodeid) => this = new HeartBit()
+    public HeartBit(uint nodeid)
     {
-      nodeID = nodeid
-    };
+      this.nodeID = nodeid;
+      this.state = HeartState.Init;
+    }
 
     public void SetHeartByte(byte heartbyte)
     {
-      byte num = heartbyte;
-      switch (num)
+      switch (heartbyte)
       {
         case 0:
-        case 4:
-        case 5:
-          switch (num)
-          {
-            case 0:
-              this.state = HeartState.Init;
-              break;
-            case 4:
-              this.state = HeartState.Stoppend;
-              break;
-            case 5:
-              this.state = HeartState.Operational;
-              break;
-          }
+          this.state = HeartState.Init;
           break;
-        default:
-          switch (num)
-          {
-            case 127:
-              this.state = HeartState.Pre_OP;
-              break;
-            case byte.MaxValue:
-              this.state = HeartState.Disconnect;
-              break;
-          }
+        case 4:
+          this.state = HeartState.Stoppend;
+          break;
+        case 5:
+          this.state = HeartState.Operational;
+          break;
+        case 127:
+          this.state = HeartState.Pre_OP;
+          break;
+        case byte.MaxValue:
+          this.state = HeartState.Disconnect;
           break;
       }
     }
