@@ -34,14 +34,14 @@ namespace CANopen
     {
       get
       {
-        byte[][] numArray = new byte[this.ODBlock.Length][];
-        for (int index1 = 0; index1 < this.ODBlock.Length; ++index1)
+        byte[][] data = new byte[this.ODBlock.Length][];
+        for (int block = 0; block < this.ODBlock.Length; ++block)
         {
-          numArray[index1] = new byte[this.ODBlock[index1].Union.Length - 1];
-          for (int index2 = 1; index2 < this.ODBlock[index1].Union.Length; ++index2)
-            numArray[index1][index2 - 1] = this.ODBlock[index1].Union[index2];
+          data[block] = new byte[this.ODBlock[block].Union.Length - 1];
+          for (int index = 1; index < this.ODBlock[block].Union.Length; ++index)
+            data[block][index - 1] = this.ODBlock[block].Union[index];
         }
-        return numArray;
+        return data;
       }
     }
   }

@@ -29,7 +29,7 @@ namespace CANopen
 
     public CalibrationRange()
     {
-      this.ODLib = (CANObjectEditor) null;
+      this.ODLib = null;
       this.CalibrationAnalog_Low = 500.0;
       this.CalibrationAnalog_High = 4500.0;
       this.CalibrationMeter_Low = 0.0;
@@ -39,7 +39,7 @@ namespace CANopen
       this.Unit = 1.0;
     }
 
-    public void Dispose() => this.ODLib = (CANObjectEditor) null;
+    public void Dispose() => this.ODLib = null;
 
     /// <summary>類比電流輸入低點，預設500</summary>
     public double CalibrationAnalog_Low
@@ -99,10 +99,10 @@ namespace CANopen
     /// <summary>做電流校正</summary>
     public void Calibration()
     {
-      double num1 = (this.CalibrationMeter_High - this.CalibrationMeter_Low) / (this.CalibrationAnalog_High - this.CalibrationAnalog_Low);
-      double num2 = this.CalibrationMeter_Low - this.CalibrationAnalog_Low * num1;
-      this.MeterLow = (int) Math.Round((this.AnalogRange_Low * num1 + num2) * this.Unit);
-      this.MeterHigh = (int) Math.Round((this.AnalogRange_High * num1 + num2) * this.Unit);
+      double gain = (this.CalibrationMeter_High - this.CalibrationMeter_Low) / (this.CalibrationAnalog_High - this.CalibrationAnalog_Low);
+      double offset = this.CalibrationMeter_Low - this.CalibrationAnalog_Low * gain;
+      this.MeterLow = (int) Math.Round((this.AnalogRange_Low * gain + offset) * this.Unit);
+      this.MeterHigh = (int) Math.Round((this.AnalogRange_High * gain + offset) * this.Unit);
     }
 
     /// <summary>
@@ -124,8 +124,8 @@ namespace CANopen
       if (this.ODLib == null)
         return false;
       ObjectDataBlock Block = new ObjectDataBlock();
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) this.MeterLow);
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) this.MeterHigh);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, this.MeterLow);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, this.MeterHigh);
       bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
       return written;
@@ -146,8 +146,8 @@ namespace CANopen
       if (this.ODLib == null)
         return false;
       ObjectDataBlock Block = new ObjectDataBlock();
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, (object) Reset_MeterLow);
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, (object) Reset_MeterHigh);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_MeterLow, ObjectDataType.INT, Reset_MeterLow);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_MeterHigh, ObjectDataType.INT, Reset_MeterHigh);
       bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
       return written;
@@ -166,13 +166,13 @@ namespace CANopen
     {
       if (Unit == 0.0)
         Unit = 1.0;
-      int num1 = (int) (this.AnalogRange_Low * Unit);
-      int num2 = (int) (this.AnalogRange_High * Unit);
+      int analogLow = (int) (this.AnalogRange_Low * Unit);
+      int analogHigh = (int) (this.AnalogRange_High * Unit);
       if (this.ODLib == null)
         return false;
       ObjectDataBlock Block = new ObjectDataBlock();
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogLow, ObjectDataType.INT, (object) num1);
-      Block.Add((uint) NodeID, Index_High, Index_Low, SubIndex_AnalogHigh, ObjectDataType.INT, (object) num2);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_AnalogLow, ObjectDataType.INT, analogLow);
+      Block.Add(NodeID, Index_High, Index_Low, SubIndex_AnalogHigh, ObjectDataType.INT, analogHigh);
       bool written = this.ODLib.OD_Write(Block, true);
       Block.Clear();
       return written;
