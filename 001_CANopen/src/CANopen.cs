@@ -90,7 +90,7 @@ namespace CANopen {
 
         public bool isError {
             get {
-                return (this.RpeatCount > this.alamCount) ? true : false;
+                return this.RpeatCount > this.alamCount;
             }
         }
     }
@@ -513,7 +513,7 @@ namespace CANopen {
                                 temp[3] = Checksumblock[6];
                                 byte[] data = new byte[LenghtB];
                                 for (int i = 7; i < LenghtB + 7; i++) {
-                                    data[(int)(i - 7)] = Checksumblock[i];
+                                    data[i - 7] = Checksumblock[i];
                                 }
                                 MessageEventArgs eventArgs = new MessageEventArgs(COB_ID, LenghtB, data);
                                 OnMessageReceived(eventArgs);
@@ -589,7 +589,7 @@ namespace CANopen {
                                 temp[1] = Checksumblock[2];
                                 byte[] data = new byte[LenghtB];
                                 for (int i = 3; i < LenghtB + 3; i++) {
-                                    data[(int)(i - 3)] = Checksumblock[i];
+                                    data[i - 3] = Checksumblock[i];
                                 }
                                 MessageEventArgs eventArgs = new MessageEventArgs(COB_ID, LenghtB, data);
                                 OnMessageReceived(eventArgs);
@@ -682,12 +682,11 @@ namespace CANopen {
         private unsafe void TransmitMessage_CANopen(UInt32 TransmitID, byte[] TransmitData) {
             if (serialPort != null && serialPort.IsOpen) {
                 byte[] buffer = new byte[TransmitData.Length + 9];
-                byte[] fc;
                 buffer[0] = 0xF0;
                 buffer[1] = 0x84;
                 buffer[2] = (byte)(TransmitData.Length + 4);
 
-                fixed (byte* ptr = fc = buffer) {
+                fixed (byte* ptr = buffer) {
                     *(uint*)(ptr + 3) = TransmitID;
                 }
                 for (int i = 0; i < TransmitData.Length; i++) {
@@ -706,10 +705,9 @@ namespace CANopen {
         private unsafe void TransmitMessage_Custom(UInt32 TransmitID, byte[] TransmitData) {
             if (serialPort != null && serialPort.IsOpen) {
                 byte[] buffer = new byte[TransmitData.Length + 5];
-                byte[] fc;
 
                 buffer[0] = 0xF0;
-                fixed (byte* ptr = fc = buffer) {
+                fixed (byte* ptr = buffer) {
                     *(uint*)(ptr + 1) = TransmitID;
                 }
                 
