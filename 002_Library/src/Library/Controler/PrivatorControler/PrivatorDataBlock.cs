@@ -33,10 +33,10 @@ namespace WinDasControl.PrivatorControler
         {
             this.dataList = new List<PrivatorData>();
             byte[][] value = ConvertByte(ValueArray);
-            PrivatorIndex[] epecindex = IndexBlock.PrivatorIndex;
-            for (int index = 0; index < value.Length && index < epecindex.Length; index++)
+            PrivatorIndex[] privatorIndex = IndexBlock.PrivatorIndex;
+            for (int index = 0; index < value.Length && index < privatorIndex.Length; index++)
             {
-                this.dataList.Add(new PrivatorData(CANID, epecindex[index].IndexHigh, epecindex[index].IndexLow, epecindex[index].SubIndex, ObjectCommand, value[index]));
+                this.dataList.Add(new PrivatorData(CANID, privatorIndex[index].IndexHigh, privatorIndex[index].IndexLow, privatorIndex[index].SubIndex, ObjectCommand, value[index]));
             }
         }
         #endregion
@@ -68,10 +68,10 @@ namespace WinDasControl.PrivatorControler
 
             byte[][] value = ConvertByte(ValueArray);
 
-            PrivatorIndex[] epecindex = IndexBlock.PrivatorIndex;
-            for (int index = 0; index < value.Length && index < epecindex.Length; index++)
+            PrivatorIndex[] privatorIndex = IndexBlock.PrivatorIndex;
+            for (int index = 0; index < value.Length && index < privatorIndex.Length; index++)
             {
-                this.dataList.Add(new PrivatorData(CANID, epecindex[index].IndexHigh, epecindex[index].IndexLow, epecindex[index].SubIndex, ObjectCommand, value[index]));
+                this.dataList.Add(new PrivatorData(CANID, privatorIndex[index].IndexHigh, privatorIndex[index].IndexLow, privatorIndex[index].SubIndex, ObjectCommand, value[index]));
             }
         }
 
@@ -80,9 +80,9 @@ namespace WinDasControl.PrivatorControler
             if (this.dataList == null) this.dataList = new List<PrivatorData>();
             if (Value.Length > 4)
             {
-                byte[] Value1 = new byte[4];
-                Array.Copy(Value, 0, Value1, 0, Value1.Length);
-                this.dataList.Add(new PrivatorData(CANID, IndexHigh, IndexLow, SubIndex, ObjectCommand, Value1));
+                byte[] buffer = new byte[4];
+                Array.Copy(Value, 0, buffer, 0, buffer.Length);
+                this.dataList.Add(new PrivatorData(CANID, IndexHigh, IndexLow, SubIndex, ObjectCommand, buffer));
             }
             else
             {
@@ -128,11 +128,11 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                PrivatorData[] edat = this.PrivatorData;
-                byte[][] returndata = new byte[edat.Length][];
-                for (int index = 0; index < edat.Length; index++)
+                PrivatorData[] privatorData = this.PrivatorData;
+                byte[][] returndata = new byte[privatorData.Length][];
+                for (int index = 0; index < privatorData.Length; index++)
                 {
-                    returndata[index] = edat[index].Data;
+                    returndata[index] = privatorData[index].Data;
                 }
                 return returndata;
             }
@@ -142,11 +142,11 @@ namespace WinDasControl.PrivatorControler
         {
             get
             {
-                PrivatorData[] edat = this.PrivatorData;
-                byte[][] returndata = new byte[edat.Length][];
+                PrivatorData[] privatorData = this.PrivatorData;
+                byte[][] returndata = new byte[privatorData.Length][];
                 for (int index = 0; index < returndata.Length; index++)
                 {
-                    returndata[index] = edat[index].Union;
+                    returndata[index] = privatorData[index].Union;
                 }
                 return returndata;
             }
@@ -164,75 +164,75 @@ namespace WinDasControl.PrivatorControler
                 {
                     case "Int32":
 
-                        byte* bytepoint1;
+                        byte* int32Point;
 
-                        Int32 i;
+                        Int32 int32Value;
 
-                        i = (Int32)objdata;
-                        bytepoint1 = (byte*)&i;
+                        int32Value = (Int32)objdata;
+                        int32Point = (byte*)&int32Value;
                         returndata = new byte[1][];
                         returndata[0] = new byte[4];
-                        returndata[0][0] = *bytepoint1;
-                        returndata[0][1] = *(bytepoint1 + 1);
-                        returndata[0][2] = *(bytepoint1 + 2);
-                        returndata[0][3] = *(bytepoint1 + 3);
+                        returndata[0][0] = *int32Point;
+                        returndata[0][1] = *(int32Point + 1);
+                        returndata[0][2] = *(int32Point + 2);
+                        returndata[0][3] = *(int32Point + 3);
                         break;
                     case "Single":
-                        byte* bytepoint2;
+                        byte* singlePoint;
 
-                        Single f;
-                        f = (Single)objdata;
-                        bytepoint2 = (byte*)&f;
+                        Single singleValue;
+                        singleValue = (Single)objdata;
+                        singlePoint = (byte*)&singleValue;
                         returndata = new byte[1][];
                         returndata[0] = new byte[4];
-                        returndata[0][0] = *bytepoint2;
-                        returndata[0][1] = *(bytepoint2 + 1);
-                        returndata[0][2] = *(bytepoint2 + 2);
-                        returndata[0][3] = *(bytepoint2 + 3);
+                        returndata[0][0] = *singlePoint;
+                        returndata[0][1] = *(singlePoint + 1);
+                        returndata[0][2] = *(singlePoint + 2);
+                        returndata[0][3] = *(singlePoint + 3);
                         break;
                     case "Int32[]":
-                        byte* bytepoint3;
+                        byte* int32ArrayPoint;
 
-                        Int32[] i_i;
-                        Int32 i_1;
+                        Int32[] int32Array;
+                        Int32 int32Item;
 
-                        i_i = (Int32[])objdata;
+                        int32Array = (Int32[])objdata;
 
-                        i_1 = 0;
-                        returndata = new byte[i_i.Length][];
+                        int32Item = 0;
+                        returndata = new byte[int32Array.Length][];
 
-                        for (int index = 0; index < i_i.Length; index++)
+                        for (int index = 0; index < int32Array.Length; index++)
                         {
-                            i_1 = i_i[index];
-                            bytepoint3 = (byte*)&i_1;
+                            int32Item = int32Array[index];
+                            int32ArrayPoint = (byte*)&int32Item;
                             returndata[index] = new byte[4];
-                            returndata[index][0] = *bytepoint3;
-                            returndata[index][1] = *(bytepoint3 + 1);
-                            returndata[index][2] = *(bytepoint3 + 2);
-                            returndata[index][3] = *(bytepoint3 + 3);
+                            returndata[index][0] = *int32ArrayPoint;
+                            returndata[index][1] = *(int32ArrayPoint + 1);
+                            returndata[index][2] = *(int32ArrayPoint + 2);
+                            returndata[index][3] = *(int32ArrayPoint + 3);
                         }
 
                         break;
                     case "Single[]":
-                        byte* bytepoint4;
+                        byte* singleArrayPoint;
 
-                        Single[] f_f;
-                        Single f_1;
+                        Single[] singleArray;
+                        Single singleItem;
 
-                        f_1 = 0;
-                        f_f = (Single[])objdata;
+                        singleItem = 0;
+                        singleArray = (Single[])objdata;
 
-                        returndata = new byte[f_f.Length][];
+                        returndata = new byte[singleArray.Length][];
 
-                        for (int index = 0; index < f_f.Length; index++)
+                        for (int index = 0; index < singleArray.Length; index++)
                         {
-                            f_1 = f_f[index];
-                            bytepoint4 = (byte*)&f_1;
+                            singleItem = singleArray[index];
+                            singleArrayPoint = (byte*)&singleItem;
                             returndata[index] = new byte[4];
-                            returndata[index][0] = *bytepoint4;
-                            returndata[index][1] = *(bytepoint4 + 1);
-                            returndata[index][2] = *(bytepoint4 + 2);
-                            returndata[index][3] = *(bytepoint4 + 3);
+                            returndata[index][0] = *singleArrayPoint;
+                            returndata[index][1] = *(singleArrayPoint + 1);
+                            returndata[index][2] = *(singleArrayPoint + 2);
+                            returndata[index][3] = *(singleArrayPoint + 3);
                         }
 
                         break;
@@ -248,29 +248,29 @@ namespace WinDasControl.PrivatorControler
 
         public PrivatorData[] GetRagne(PrivatorIndexBlock indexblock)
         {
-            Int32 number1 = 0;
-            PrivatorData[] epecdata = new PrivatorData[indexblock.Length];
+            Int32 found = 0;
+            PrivatorData[] privatorData = new PrivatorData[indexblock.Length];
 
             for (int arrayindex = 0; arrayindex < indexblock.Length; arrayindex++)
             {
                 for (int DataArrayIndex = 0; DataArrayIndex < this.Length; DataArrayIndex++)
                 {
-                    PrivatorIndex PrivatorIndex = (PrivatorIndex)indexblock.GetPrivatorIndex(arrayindex);
+                    PrivatorIndex PrivatorIndex = indexblock.GetPrivatorIndex(arrayindex);
                     if (PrivatorIndex.Equals(dataList[DataArrayIndex].PrivatorIndex))
                     {
-                        epecdata[number1] = dataList[DataArrayIndex];
-                        number1++;
+                        privatorData[found] = dataList[DataArrayIndex];
+                        found++;
                         break;
                     }
                 }
             }
 
-            if (epecdata.Length > number1&&number1!=0)
+            if (privatorData.Length > found&&found!=0)
             {
-                Array.Resize(ref epecdata, number1);
+                Array.Resize(ref privatorData, found);
             }
 
-            return epecdata;
+            return privatorData;
         }
     }
 }

@@ -36,9 +36,9 @@ namespace WinDasControl.PrivatorControler
             }
         }
 
-        public bool Equals(PrivatorIndex Epecindex)
+        public bool Equals(PrivatorIndex Privatorindex)
         {
-            if ((this.indexHigh == Epecindex.indexHigh) && (this.indexLow == Epecindex.indexLow) && (this.subIndex == Epecindex.subIndex))
+            if ((this.indexHigh == Privatorindex.indexHigh) && (this.indexLow == Privatorindex.indexLow) && (this.subIndex == Privatorindex.subIndex))
             {
                
                 
