@@ -3,15 +3,15 @@ using System;
 namespace WinDasControl
 {
 	/// <summary>
-	/// DasMath 須校は、方郡を指凄する負幹方畠です。
+	/// DasMath クラスは、数値計算を提供する静的クラスです。
 	/// </summary>
     public static class DasMath
 	{
         /// <summary>
-        /// 方郡。鳥湖の鞭を右導匯。
+        /// 配列の最大値を求めます。
         /// </summary>
-        /// <param name="maxArray">硫象。</param>
-        /// <returns>鞭宿。</returns>
+        /// <param name="maxArray">配列。</param>
+        /// <returns>最大値。</returns>
         public static double Maximum(Double[] maxArray)
         {
             Double max = maxArray[0];
@@ -25,10 +25,10 @@ namespace WinDasControl
             return max;
         }
         /// <summary>
-        /// 方郡。恪湖の鞭を右導匯。
+        /// 配列の最小値を求めます。
         /// </summary>
-        /// <param name="minArray">硫象。</param>
-        /// <returns>鞭宿。</returns>
+        /// <param name="minArray">配列。</param>
+        /// <returns>最小値。</returns>
         public static double Minimum(Double[] minArray)
         {
             Double min = minArray[0];
@@ -42,10 +42,10 @@ namespace WinDasControl
             return min;
         }
         /// <summary>
-        /// 方郡。恪湖の狛を右導匯。
+        /// 配列の合計を求めます。
         /// </summary>
-        /// <param name="sumArray">硫象。</param>
-        /// <returns>宿。</returns>
+        /// <param name="sumArray">配列。</param>
+        /// <returns>合計。</returns>
         public static double Sum(Double[] sumArray)
         {
             Double sum = 0;
@@ -56,10 +56,10 @@ namespace WinDasControl
             return sum;
         }
         /// <summary>
-        /// 方郡。恪湖の狛を右導匯。
+        /// 配列の合計を求めます。
         /// </summary>
-        /// <param name="sumArray">硫象。</param>
-        /// <returns>宿。</returns>
+        /// <param name="sumArray">配列。</param>
+        /// <returns>合計。</returns>
         public static int Sum(Int32[] sumArray)
         {
             Int32 sum = 0;
@@ -70,46 +70,46 @@ namespace WinDasControl
             return sum;
         }
         /// <summary>
-        /// 方郡。偏均孔を右導匯。
+        /// 平均値を求めます。
         /// </summary>
-        /// <param name="avrArray">硫象。</param>
-        /// <returns>宿。</returns>
+        /// <param name="avrArray">配列。</param>
+        /// <returns>平均値。</returns>
         public static Double Average(Double[] avrArray)
         {
             return Sum(avrArray) / avrArray.Length;
         }
         /// <summary>
-        /// 方郡。偏均孔を右導匯。
+        /// 平均値を求めます。
         /// </summary>
-        /// <param name="avrArray">硫象。</param>
-        /// <returns>宿。</returns>
+        /// <param name="avrArray">配列。</param>
+        /// <returns>平均値。</returns>
         public static Int32 Average(Int32[] avrArray)
         {
             return Sum(avrArray) / avrArray.Length;
         }
         /// <summary>
-        /// 方郡。堪業孔に坿換する。
+        /// 度をラジアンに変換する。
         /// </summary>
-        /// <param name="degree">業坿。</param>
-        /// <returns>李坿。</returns>
+        /// <param name="degree">度。</param>
+        /// <returns>ラジアン。</returns>
         public static Double Radian(double degree)
         {
             return degree * (System.Math.PI / 180.0);
         }
         /// <summary>
-        /// 方郡。業坿に坿換する。
+        /// ラジアンを度に変換する。
         /// </summary>
-        /// <param name="radian">堪坿。</param>
-        /// <returns>業坿。</returns>
+        /// <param name="radian">ラジアン。</param>
+        /// <returns>度。</returns>
         public static Double Degree(double radian)
         {
             return radian * (180.0 / System.Math.PI);
         }
         /// <summary>
-        /// 方郡。庄鯖。
+        /// 切り上げ。
         /// </summary>
-        /// <param name="number">方郡象。</param>
-        /// <param name="digits">贋匯。</param>
+        /// <param name="number">数値。</param>
+        /// <param name="digits">小数点以下の桁数。</param>
         public static double RoundUp(double number, int digits)
         {
             int n = 1;
@@ -120,10 +120,10 @@ namespace WinDasControl
             return Math.Ceiling(number * n) / n;
         }
         /// <summary>
-        /// 方郡。蛍鯖。
+        /// 切り捨て。
         /// </summary>
-        /// <param name="number">方郡象。</param>
-        /// <param name="digits">贋匯。</param>
+        /// <param name="number">数値。</param>
+        /// <param name="digits">小数点以下の桁数。</param>
         public static double RoundDown(double number, int digits)
         {
             int n = 1;
@@ -135,11 +135,11 @@ namespace WinDasControl
         }
 
         /// <summary>
-        /// 恛強号ⅷ駅睡を喚に忖仟。
+        /// 線形最小二乗法で直線の係数を求めます。
         /// </summary>
-        /// <param name="x">x寄才。</param>
-        /// <param name="y">y寄才。</param>
-        /// <returns>恛強号ⅷ駅睡の式忖仟</returns>
+        /// <param name="x">xデータ。</param>
+        /// <param name="y">yデータ。</param>
+        /// <returns>直線の係数(傾き a、切片 b)</returns>
         public static double[] LinearLeastSquare(double[] x, double[] y)
         {
             double sxx, sxy, sx, sy, a, b;
@@ -164,27 +164,27 @@ namespace WinDasControl
             a = sxy / sxx;
             sx = sum_x / n;
             sy = sum_y / n;
-            b = sy - a * sx; //a側↑
+            b = sy - a * sx; //切片
 
             return (new double[] { a, b });
         }
         /// <summary>
-        /// 嶄姶欺坿編姶圻圻嬉式晶噐式忖仟。
+        /// 最小二乗法で多項式の係数を求めます。
         /// </summary>
-        /// <param name="x">x寄才。</param>
-        /// <param name="y">y寄才。</param>
-        /// <param name="nterms">寄才方。</param>
-        /// <returns>溺らす宿粁。</returns>
+        /// <param name="x">xデータ。</param>
+        /// <param name="y">yデータ。</param>
+        /// <param name="nterms">項数。</param>
+        /// <returns>多項式の係数。</returns>
         public static double[] PolyFit(double[] x, double[] y, int nterms)
         {
             double[] out_ms = new double[nterms];
             int ndata = 0;
             bool error = false;
 
-            /* x,y寄才侭侏鞭寄才忖仟 */
+            /* x,yデータの少ない方をデータ数とする */
             if (x.Length < y.Length) ndata = x.Length; else ndata = y.Length;
 
-            /* [X]忖仟), [A] */
+            /* [X]行列の作成, [A] */
             error = false;
             double fi, yfit, ev, sy, sy2, syy;
             double[,] x_matrix = new double[ndata, nterms];
@@ -202,13 +202,13 @@ namespace WinDasControl
             }
 
 
-            /* [X]⇔[X]*[X], [Y]⇔[X]*y]*/
+            /* [A]=[X]'*[X], [B]=[X]'*[Y] */
             Square(x_matrix, y, ref a_matrix, ref b_matrix, ndata, nterms);
 
-            /* [X]吏書[Y]□喚に式忖仟 */
+            /* [A][C]=[B]を解いて係数を求める */
             GaussJordan(a_matrix, b_matrix, ref out_ms, nterms, error);
 
-            /* 式双啜参繁喘嶄強号ⅷ駅晒に圓じ怜重忖仟 */
+            /* 求めた係数による近似値と実測値の残差を求める */
             sy = 0;
             sy2 = 0;
             syy = 0;
@@ -217,7 +217,7 @@ namespace WinDasControl
             {
                 yfit = y[i];
                 ev = 0.0;
-                //溺鉱侭式よ予嶄
+                //近似値を求める
                 for (int j = 0; j <= nterms - 1; j++)
                 {
                     ev = ev + out_ms[j] * x_matrix[i, j];
@@ -234,7 +234,7 @@ namespace WinDasControl
             return out_ms;
         }
         /// <summary>
-        /// 嶄姶欺坿編姶。
+        /// 正規方程式を作る。
         /// </summary>
         private static void Square(double[,] x, double[] y, ref double[,] a, ref double[] b, int nrow, int ncol)
         {
@@ -257,7 +257,7 @@ namespace WinDasControl
             }
         }
         /// <summary>
-        /// 嶄姶欺坿編姶□喚に。
+        /// ガウス・ジョルダン法で連立方程式を解く。
         /// </summary>
         private static void GaussJordan(double[,] b, double[] y, ref double[] coef, int ncol, bool error)
         {
@@ -381,7 +381,7 @@ namespace WinDasControl
             iord = null;
         }
         /// <summary>
-        /// □喚に。
+        /// 入れ替え。
         /// </summary>
         public static void Swap(ref double a, ref double b)
         {
