@@ -4,7 +4,7 @@ using System.IO;
 using WinDasControl.Data;
 using Xunit;
 
-// DasExcelEditor runs on the Excel stand-in; Dispose and Save() of a new workbook are left out (PLAN.md: no COM on Mono, a save dialog).
+// DasExcelEditor runs on the Excel stand-in; Dispose and Save() of a new workbook are left out (Mono has no COM; Save() opens a dialog).
 public class ExcelTests : IDisposable
 {
     readonly string folder = Path.Combine(Path.GetTempPath(), "excel-" + Guid.NewGuid().ToString("N"));
